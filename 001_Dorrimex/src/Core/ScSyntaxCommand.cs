@@ -1,0 +1,13 @@
+namespace Dorrimex.Core
+{
+  internal class ScSyntaxCommand : SearchSyntaxCommand
+  {
+    public override string Name
+    {
+      get
+      {
+        return "sc";
+      }
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace Dorrimex.Core
+{
+  internal abstract class SearchSyntaxCommand
+  {
+    public abstract string Name { get; }
+
+    public string Value { get; set; }
+  }
+}

@@ -1,0 +1,12 @@
+namespace Dorrimex.Enums
+{
+    /// <summary>
+    /// View shown first on startup.
+    /// </summary>
+    internal enum DefaultView
+    {
+        Top,
+        Content,
+        Duplicates,
+    }
+}

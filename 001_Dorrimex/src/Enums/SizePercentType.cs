@@ -1,0 +1,17 @@
+using System.ComponentModel;
+using Dorrimex.Framework.Utils;
+
+namespace Dorrimex.Enums
+{
+    [TypeConverter(typeof(LocalizedEnumConverter))]
+    internal enum SizePercentType
+    {
+        Scan,
+
+        Disk,
+
+        Computer,
+
+        Folder,
+    }
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel;
+using Dorrimex.Framework.Utils;
+
+namespace Dorrimex.Enums
+{
+    [TypeConverter(typeof(LocalizedEnumConverter))]
+    internal enum SortBy
+    {
+        Name,
+
+        Size,
+
+        Count,
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Dorrimex.Framework.Conditions
+{
+    /// <summary>
+    /// A condition that compares equal to another can be deduplicated.
+    /// </summary>
+    internal interface ICondition : IEquatable<ICondition>
+    {
+        string Expression { get; }
+
+        bool Check(object target);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dorrimex.Framework.Conditions
+{
+    /// <summary>
+    /// How a string condition matches its pattern.
+    /// </summary>
+    public enum StringConditionType
+    {
+        Equals,
+        Contains,
+        Wildcard,
+        Regex,
+    }
+}

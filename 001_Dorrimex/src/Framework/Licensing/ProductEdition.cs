@@ -1,0 +1,12 @@
+namespace Dorrimex.Framework.Licensing
+{
+    /// <summary>
+    /// Edition unlocked by the license.
+    /// </summary>
+    internal enum ProductEdition
+    {
+        Free,
+
+        Advanced,
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Windows;
+using System.Windows.Media;
+using Dorrimex.Framework;
+using Dorrimex.Framework.Extensions;
+using Dorrimex.Framework.Filesystem;
+using Dorrimex.Framework.Serialization;
+using Dorrimex.Properties;
+using Dorrimex.Services.Interfaces;
+using Caliburn.Micro;
+using Dorrimex.ViewModels.Utilities;
+
+namespace Dorrimex.ViewModels.About
+{
+    internal sealed class DescriptionViewModel : Screen
+    {
+        private readonly IWindowManager _windowManager;
+
+        #region Constructor
+
+        /// <summary>
+        /// Passes null services. UpdateChannelName is then null.
+        /// </summary>
+        public DescriptionViewModel() : this(null, null) { }
+
+        public DescriptionViewModel(IUpdateService updateService, IWindowManager windowManager)
+        {
+            _windowManager = windowManager;
+
+            DisplayName = Resources.About_Tab_About;
+
+            // Read once here. The getter-only property never changes afterwards.
+            HeadGeometryFillBrush = (SolidColorBrush)Application.Current.FindResource("Brush.Logo.Default");
+
+            UpdateChannelName = updateService?.CurrentUpdateChannel.Name.ToLower();
+            // Wraps the lowercased resource text in parentheses, e.g. "Release Notes" becomes
+            // "(release notes)".
+            ReleaseNotesFmt = "(" + Resources.Update_ReleaseNotes.ToLower() + ")";
+        }
+
+        #endregion
+
+        #region Properties
+
+        public SolidColorBrush HeadGeometryFillBrush { get; }
+
+        public string ReleaseNotesFmt { get; }
+
+        public string UpdateChannelName { get; }
+
+        #endregion
+
+        #region ActionMethods
+
+        public void ShowReleaseNotesView()
+        {
+            var viewModel = new ReleaseNotesViewModel();
+            _windowManager.ShowDialog(viewModel);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.IO;
+using System.Windows;
+using Dorrimex.Core;
+using Dorrimex.Enums;
+using Dorrimex.Framework.Licensing;
+using Dorrimex.Framework.Logging;
+using Dorrimex.Properties;
+using Dorrimex.Services.Interfaces;
+using Dorrimex.ViewModels.Content;
+using Caliburn.Micro;
+
+namespace Dorrimex.ViewModels
+{
+    #region ContentViewModel
+
+    internal sealed partial class ContentViewModel : Conductor<TabViewModel>.Collection.OneActive
+    {
+        #region Fields
+
+        private readonly ILogger _logger;
+        private readonly ICollector _collector;
+
+        private readonly IWindowManager _windowManager;
+        private readonly IEventAggregator _eventAggregator;
+
+        private readonly DefaultView _defaultView;
+        private readonly bool _fromAdvancedMode;
+
+        private readonly ILicense _license;
+
+        private readonly ISettingsService _settings;
+        private readonly IUpdateService _updateService;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        ///     This Constructor is for designer only!
+        /// </summary>
+        public ContentViewModel()
+        {
+            Disk = new DiskElement(new DriveInfo("C:\\"));
+            RecycleBin = new RecycleBinElement(new RecycleBinInfo("C:\\"));
+            CurrentLocation = Disk.Name;
+            ActivateItem(new TopViewModel { DisplayName = Resources.Tab_TopFiles });
+            IsPaneOpen = true;
+            IsUpdateBlockVisible = true;
+        }
+
+        public ContentViewModel(
+            ILogger logger,
+            IStartupArgs startupArgs,
+            ICollector collector,
+            IWindowManager windowManager,
+            IEventAggregator eventAggregator,
+            ITaskbarService taskbarService,
+            DefaultView defaultView,
+            bool fromAdvancedMode,
+            ILicense license,
+            ISettingsService settings,
+            IFilterService filterService,
+            INotificationService notificationService,
+            IUpdateService updateService)
+        {
+            DisplayName = "Dorrimex";
+
+            Disk = collector.Disk;
+            RecycleBin = collector.RecycleBin;
+            CurrentLocation = collector.Disk.Name;
+            StartupArgs = startupArgs;
+            TaskbarService = taskbarService;
+
+            _logger = logger;
+            _collector = collector;
+            _windowManager = windowManager;
+            _eventAggregator = eventAggregator;
+            _defaultView = defaultView;
+            _fromAdvancedMode = fromAdvancedMode;
+            _license = license;
+            _settings = settings;
+            _updateService = updateService;
+
+            // Tab order matters: OnActivate picks tabs by index 0, 1 and 2 for Top, Content and
+            // Duplicates. Each tab gets its own filter collection.
+            Items.Add(new TopViewModel(eventAggregator, windowManager, collector, license, settings,
+                    notificationService, filterService.MakeUiCollection())
+                { DisplayName = Resources.Tab_TopFiles });
+            Items.Add(new ExplorerViewModel(eventAggregator, windowManager, collector, license, settings,
+                    notificationService, filterService.MakeUiCollection())
+                { DisplayName = Resources.Tab_Contents });
+            Items.Add(new DuplicatesViewModel(_logger, eventAggregator, windowManager, collector, license, settings,
+                    notificationService, filterService.MakeUiCollection(), TaskbarService)
+                { DisplayName = Resources.Tab_Duplicates });
+        }
+
+        #endregion
+
+        #region Methods
+
+        protected override void OnInitialize()
+        {
+            base.OnInitialize();
+
+            // Makes this view the application's main window, so it takes over from the window that
+            // launched the scan.
+            Application.Current.MainWindow = GetView() as Window;
+
+            // Sets the update notice from the current status once, since the event handler is only
+            // attached on activation.
+            OnUpdateStatusChanged(null, null);
+        }
+
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+            // Subscriptions are added on each activation and removed in OnDeactivate, so they do
+            // not pile up.
+            _eventAggregator.Subscribe(this);
+
+            _updateService.UpdateStatusChanged += OnUpdateStatusChanged;
+
+            // An unknown default view throws instead of leaving no tab active.
+            switch (_defaultView)
+            {
+                case DefaultView.Top:
+                    ActivateItem(Items[0]);
+                    break;
+
+                case DefaultView.Content:
+                    ActivateItem(Items[1]);
+                    break;
+
+                case DefaultView.Duplicates:
+                    ActivateItem(Items[2]);
+                    break;
+
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(DefaultView), _defaultView, null);
+            }
+        }
+
+        protected override void OnDeactivate(bool close)
+        {
+            base.OnDeactivate(close);
+            _eventAggregator.Unsubscribe(this);
+
+            _updateService.UpdateStatusChanged -= OnUpdateStatusChanged;
+        }
+
+        private void OnUpdateStatusChanged(object sender, EventArgs args)
+        {
+            // The update notice shows only once an update is ready to install.
+            IsUpdateBlockVisible = _updateService.UpdateStatus == Dorrimex.Core.Update.UpdateStatus.ReadyToInstall;
+        }
+
+        #endregion
+    }
+
+    #endregion
+}

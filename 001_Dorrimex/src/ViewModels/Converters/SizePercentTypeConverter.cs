@@ -1,0 +1,28 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+using Dorrimex.Enums;
+
+namespace Dorrimex.ViewModels.Converters
+{
+    /// <summary>
+    /// Turns a size-percent value into a key such as "SizePercent.Value" for one-way bindings.
+    /// </summary>
+    internal sealed class SizePercentTypeConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is SizePercentType sizePercentType)
+                return $@"SizePercent.{sizePercentType}";
+
+            // Any other input, including null, leaves the binding's fallback in place.
+            return DependencyProperty.UnsetValue;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

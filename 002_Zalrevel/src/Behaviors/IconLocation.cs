@@ -1,0 +1,17 @@
+namespace Zalrevel.Behaviors
+{
+    /// <summary>
+    /// The enumeration of the possible locations of an icon
+    /// </summary>
+    public enum IconLocation
+    {
+        /// <summary>
+        /// Left
+        /// </summary>
+        Left,
+        /// <summary>
+        /// Right
+        /// </summary>
+        Right,
+    }
+}

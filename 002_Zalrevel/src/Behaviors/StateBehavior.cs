@@ -1,0 +1,28 @@
+using System.Windows;
+
+namespace Zalrevel.Behaviors
+{
+    public enum States
+    {
+        OPERATION_RUNNING,
+        IDLE,
+        ERROR,
+        SUCCESS_STATE
+    }
+
+    /// <summary>
+    /// Holds one States value per element, for styles and triggers to react to; it defaults to the
+    /// first member, OPERATION_RUNNING.
+    /// </summary>
+    public static class StateBehavior
+    {
+        public static readonly DependencyProperty StateProperty = DependencyProperty.RegisterAttached(
+            "State",
+            typeof(States),
+            typeof(StateBehavior));
+
+        public static States GetState(DependencyObject obj) => (States)obj.GetValue(StateProperty);
+
+        public static void SetState(DependencyObject obj, States value) => obj.SetValue(StateProperty, value);
+    }
+}
