@@ -11,7 +11,6 @@ using Dorrimex.Framework;
 using Dorrimex.Framework.Extensions;
 using Dorrimex.Framework.Internal;
 using Dorrimex.Framework.Licensing;
-using Dorrimex.Framework.Licensing.MachineIdentifiers;
 using Dorrimex.Framework.Logging;
 using Dorrimex.Services;
 using Dorrimex.Services.Implementations;

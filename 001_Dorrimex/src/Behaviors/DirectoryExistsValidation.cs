@@ -4,7 +4,7 @@ using System.IO;
 using Dorrimex.Framework.FileSystem;
 using Dorrimex.Properties;
 
-namespace Dorrimex.Behaviors
+namespace Dorrimex.Framework.Validation
 {
     /// <summary>
     /// Null, empty or non-string values pass only when AllowNullOrEmpty is set. Relative paths are

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using Dorrimex.Properties;
 
-namespace Dorrimex.Behaviors
+namespace Dorrimex.Framework.Validation
 {
     /// <summary>
     /// Accepts 1 to 65535. "0" or "65536" gets the port hint, and text or a number beyond int range

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Globalization;
 using System.Threading.Tasks;
 using Dorrimex.Core;
@@ -14,15 +15,6 @@ using Concurrency = System.Collections.Concurrent;
 
 namespace Dorrimex.Framework
 {
-    internal interface IAppService
-    {
-        StatusType Status { get; }
-        string Message { get; }
-        Task GetReportingStatusAsync();
-        Task<bool> SendFeedbackReportAsync(FeedbackReportBase report);
-        Task<bool> SendMetricsAsync();
-    }
-
     internal sealed class AppService : PropertyChangedBase, IAppService, IHandle<FilesOperationMessage>
     {
         private readonly ILogger _logger;
@@ -41,7 +33,7 @@ namespace Dorrimex.Framework
             Status = StatusType.None;
             Message = string.Empty;
 
-            eventAggregator.Subscribe(this);
+            eventAggregator.SubscribeOnPublishedThread(this);
         }
 
         public StatusType Status
@@ -191,7 +183,7 @@ namespace Dorrimex.Framework
             }
         }
 
-        public void Handle(FilesOperationMessage message)
+        public async Task HandleAsync(FilesOperationMessage message, CancellationToken cancellationToken)
         {
             _sessionStats.AddOrUpdate(message.Operation, 
                 new Stats(message.InvolvedCount, message.InvolvedSize),

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.IO;
 using System.Windows;
 using Dorrimex.Core;
@@ -44,7 +46,7 @@ namespace Dorrimex.ViewModels
             Disk = new DiskElement(new DriveInfo("C:\\"));
             RecycleBin = new RecycleBinElement(new RecycleBinInfo("C:\\"));
             CurrentLocation = Disk.Name;
-            ActivateItem(new TopViewModel { DisplayName = Resources.Tab_TopFiles });
+            ActivateItemAsync(new TopViewModel { DisplayName = Resources.Tab_TopFiles });
             IsPaneOpen = true;
             IsUpdateBlockVisible = true;
         }
@@ -99,9 +101,9 @@ namespace Dorrimex.ViewModels
 
         #region Methods
 
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
 
             // Makes this view the application's main window, so it takes over from the window that
             // launched the scan.
@@ -112,12 +114,12 @@ namespace Dorrimex.ViewModels
             OnUpdateStatusChanged(null, null);
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
             // Subscriptions are added on each activation and removed in OnDeactivate, so they do
             // not pile up.
-            _eventAggregator.Subscribe(this);
+            _eventAggregator.SubscribeOnPublishedThread(this);
 
             _updateService.UpdateStatusChanged += OnUpdateStatusChanged;
 
@@ -125,15 +127,15 @@ namespace Dorrimex.ViewModels
             switch (_defaultView)
             {
                 case DefaultView.Top:
-                    ActivateItem(Items[0]);
+                    ActivateItemAsync(Items[0]);
                     break;
 
                 case DefaultView.Content:
-                    ActivateItem(Items[1]);
+                    ActivateItemAsync(Items[1]);
                     break;
 
                 case DefaultView.Duplicates:
-                    ActivateItem(Items[2]);
+                    ActivateItemAsync(Items[2]);
                     break;
 
                 default:
@@ -141,9 +143,9 @@ namespace Dorrimex.ViewModels
             }
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             _eventAggregator.Unsubscribe(this);
 
             _updateService.UpdateStatusChanged -= OnUpdateStatusChanged;

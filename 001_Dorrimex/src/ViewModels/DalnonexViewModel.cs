@@ -4,7 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Timers;
 using System.Windows;
-using Dorrimex.Annotations;
+using JetBrains.Annotations;
 using Dorrimex.Controls;
 using Dorrimex.Core;
 using Dorrimex.Core.Notifications;

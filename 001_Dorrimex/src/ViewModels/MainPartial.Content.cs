@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Linq;
 using System.Windows;
 using Dorrimex.Core;
@@ -131,7 +133,7 @@ namespace Dorrimex.ViewModels
             _windowManager.ShowWindow(mainVm);
             // The replacement window is shown before this one closes, so the application always
             // has an open window.
-            TryClose();
+            TryCloseAsync();
         }
 
         public void ShowExclusionsView() => _windowManager.ShowDialog(new ExclusionsViewModel(_collector.Exclusions));

@@ -10,15 +10,12 @@ using Dorrimex.Framework.Licensing;
 using Dorrimex.Framework.Logging;
 using Dorrimex.Framework.Utils;
 using Dorrimex.Framework.Validation;
-using Dorrimex.Services;
 using Dorrimex.Services.Interfaces;
-using Dorrimex.Utilities;
 using Dorrimex.ViewModels.Utilities;
 using Dorrimex.Views;
 using Caliburn.Micro;
 using JetBrains.Annotations;
 using Calnovik.Client.Licensing;
-using Calnovik.Shared.Extensions;
 using Calnovik.Shared.Reporting;
 using System;
 using System.Collections.Generic;
@@ -36,7 +33,6 @@ using System.Windows.Shell;
 using Dorrimex.Enums;
 using Dorrimex.Framework.Extensions;
 using Dorrimex.Properties;
-using Dorrimex.Services.Calnovik.Licensing;
 using DefaultView = Dorrimex.Enums.DefaultView;
 
 namespace Dorrimex.ViewModels;
@@ -140,7 +136,7 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
             scanSources.Value.Apply(x => ScanSourceCollection.AddScanSource(new FolderScanSource { Path = x }));
         }
 
-        _eventAggregator.Subscribe(this);
+        _eventAggregator.SubscribeOnPublishedThread(this);
     }
 
     #endregion
@@ -588,9 +584,9 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
 
     #region Overrides
 
-    protected override void OnInitialize()
+    protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
     {
-        base.OnInitialize();
+        await base.OnInitializeAsync(cancellationToken);
 
         if (GetView() is not Window wnd)
             return;
@@ -600,9 +596,9 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
         wnd.SetCurrentValue(Window.TopmostProperty, true);
     }
 
-    protected override void OnActivate()
+    protected override async Task OnActivateAsync(CancellationToken cancellationToken)
     {
-        base.OnActivate();
+        await base.OnActivateAsync(cancellationToken);
         _settings.SettingsChanged += OnSettingsChanged;
         _updateService.UpdateStatusChanged += OnUpdateStatusChanged;
 
@@ -644,9 +640,9 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
         }
     }
 
-    protected override void OnDeactivate(bool close)
+    protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
     {
-        base.OnDeactivate(close);
+        await base.OnDeactivateAsync(close, cancellationToken);
         _settings.SettingsChanged -= OnSettingsChanged;
         _updateService.UpdateStatusChanged -= OnUpdateStatusChanged;
 
@@ -667,7 +663,7 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
 
     #region IHandle interface
 
-    public void Handle(LicenseReloadedMessage message)
+    public async Task HandleAsync(LicenseReloadedMessage message, CancellationToken cancellationToken)
     {
         HandleLicense();
     }
@@ -873,7 +869,7 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
                 IoC.Get<IUpdateService>()),
             null,
             windowSettings);
-        TryClose();
+        TryCloseAsync();
     }
 
     private static FlagsCondition? GenExcludedFileAttributes(ISettingsService settings)

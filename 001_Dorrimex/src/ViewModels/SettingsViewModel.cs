@@ -1,10 +1,10 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Threading;
 using Dorrimex.Core.FileTypes;
-using Dorrimex.Framework.ComponentModel;
 using Dorrimex.Framework.Licensing;
 using Dorrimex.Framework.Logging;
 using Dorrimex.Services.Interfaces;
-using Dorrimex.Updating;
 using Dorrimex.ViewModels.Settings;
 using Caliburn.Micro;
 using Dorrimex.Properties;
@@ -70,9 +70,9 @@ namespace Dorrimex.ViewModels
         /// </summary>
         public string[] CustomScreensInit { get; set; }
 
-        protected override void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
 
             // Null means every tab in the fixed order; an empty array yields a conductor with no
             // tabs at all.

@@ -2,17 +2,9 @@ using System.Windows;
 
 namespace Zalrevel.Behaviors
 {
-    public enum States
-    {
-        OPERATION_RUNNING,
-        IDLE,
-        ERROR,
-        SUCCESS_STATE
-    }
-
     /// <summary>
     /// Holds one States value per element, for styles and triggers to react to; it defaults to the
-    /// first member, OPERATION_RUNNING.
+    /// first member, Normal.
     /// </summary>
     public static class StateBehavior
     {

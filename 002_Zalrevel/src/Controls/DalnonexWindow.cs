@@ -10,7 +10,6 @@ namespace Zalrevel.Controls {
     using ControlzEx.Behaviors;
     using ControlzEx.Native;
     using ControlzEx.Standard;
-    using ControlzEx.Theming;
     using Microsoft.Xaml.Behaviors;
     using Zalrevel.Extensions;
     using Binding = System.Windows.Data.Binding;

@@ -59,7 +59,7 @@ namespace Zalrevel.Extensions
       }
     }
 
-    public static SecureString FromPlainString(string plainString)
+    public static SecureString FromPlainString(this string plainString)
     {
       // plainString must not be null. The result is read-only, so AppendChar on it throws.
       var secureString = new SecureString();

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
@@ -20,7 +22,7 @@ namespace Dorrimex.Core.ScanSources
         {
             // A null aggregator is allowed; the instance then never receives license reload
             // messages and never trims its lists.
-            eventAggregator?.Subscribe(this);
+            eventAggregator?.SubscribeOnPublishedThread(this);
             _license = license;
             ScanSources = new BindableCollection<ScanSource>();
             DiskScanSources = new BindableCollection<ScanSource>();
@@ -115,7 +117,7 @@ namespace Dorrimex.Core.ScanSources
         /// After a downgrade, every list keeps only its first entry. Except removes entries equal
         /// to the first, so a duplicate of it would also be removed.
         /// </summary>
-        public void Handle(LicenseReloadedMessage message)
+        public async Task HandleAsync(LicenseReloadedMessage message, CancellationToken cancellationToken)
         {
             if (!HasAdvancedLicense && (ScanSources.Count > 1))
             {

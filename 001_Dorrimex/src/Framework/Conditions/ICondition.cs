@@ -4,8 +4,9 @@ namespace Dorrimex.Framework.Conditions
 {
     /// <summary>
     /// Lets callers check targets without knowing the condition's type argument.
+    /// A condition that compares equal to another can be deduplicated.
     /// </summary>
-    interface ICondition : IEquatable<ICondition>
+    internal interface ICondition : IEquatable<ICondition>
     {
         string Expression { get; }
 

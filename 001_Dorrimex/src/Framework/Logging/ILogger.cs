@@ -1,24 +1,13 @@
 namespace Dorrimex.Framework.Logging
 {
     /// <summary>
-    /// Each value maps to one Serilog level in SerilogAdapter and SerilogConfigurator; a new member
-    /// needs a case in both or they throw.
+    /// Represents application log writer.
     /// </summary>
-    public enum LogLevel
-    {
-        Debug,
-        Information,
-        Warning,
-        Error,
-        Fatal
-    }
-
     public interface ILogger
     {
-        #region Public Methods
-
+        /// <summary>
+        /// Writes one entry. Filtering by level is handled by the configurator.
+        /// </summary>
         void Log(LogEntry entry);
-
-        #endregion Public Methods
     }
 }

@@ -94,7 +94,7 @@ namespace Dorrimex.Services.Implementations
                 if (value == _duplicatorState) return;
                 _duplicatorState = value;
                 NotifyOfPropertyChange();
-                _eventAggregator?.PublishOnUIThread(new DuplicatorStateChangedMessage(DuplicatorState));
+                _eventAggregator?.PublishOnUIThreadAsync(new DuplicatorStateChangedMessage(DuplicatorState));
             }
         }
 
@@ -451,7 +451,7 @@ namespace Dorrimex.Services.Implementations
 
         private void OnFilesOperationComplete(FilesOperationMessage message)
         {
-            _eventAggregator.PublishOnCurrentThread(message);
+            _eventAggregator.PublishOnCurrentThreadAsync(message);
         }
 
         public void RefreshPercents(bool runAsync)

@@ -5,6 +5,7 @@ using Dorrimex.Core.Filters;
 using Dorrimex.Properties;
 using Dorrimex.Services.Interfaces;
 using Caliburn.Micro;
+using JetBrains.Annotations;
 
 namespace Dorrimex.Services.Implementations
 {

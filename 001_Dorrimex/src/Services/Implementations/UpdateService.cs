@@ -12,6 +12,7 @@ using Dorrimex.Framework;
 using Dorrimex.Framework.Logging;
 using Dorrimex.Properties;
 using Dorrimex.Services.Interfaces;
+using JetBrains.Annotations;
 
 namespace Dorrimex.Services.Implementations
 {

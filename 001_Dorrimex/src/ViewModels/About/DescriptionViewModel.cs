@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using Dorrimex.Framework;
 using Dorrimex.Framework.Extensions;
-using Dorrimex.Framework.Filesystem;
-using Dorrimex.Framework.Serialization;
 using Dorrimex.Properties;
 using Dorrimex.Services.Interfaces;
 using Caliburn.Micro;

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using Dorrimex.Framework;
@@ -36,7 +38,7 @@ namespace Dorrimex.ViewModels.About
         /// </summary>
         public LicenseViewModel()
         {
-            ActivateItem(new ActivationViewModel());
+            ActivateItemAsync(new ActivationViewModel());
         }
 
         public LicenseViewModel(ILicense license, INotificationService notificationService, IWindowManager windowManager)
@@ -96,18 +98,18 @@ namespace Dorrimex.ViewModels.About
         /// Shows the screen for the current status first, then listens for reloads. OnDeactivate
         /// removes the handler again, so each activation adds it once.
         /// </summary>
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
 
             Activate(false);
 
             _license.LicenseReloaded += OnLicenseReloaded;
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
 
             _license.LicenseReloaded -= OnLicenseReloaded;
         }
@@ -123,7 +125,7 @@ namespace Dorrimex.ViewModels.About
 
         public void ChangeProductKey()
         {
-            ActivateItem(new ActivationViewModel(_license));
+            ActivateItemAsync(new ActivationViewModel(_license));
         }
 
         public void DeleteLicense()
@@ -185,13 +187,13 @@ namespace Dorrimex.ViewModels.About
             switch (_license.Status)
             {
                 case LicenseStatus.NotFound:
-                    ActivateItem(new ActivationViewModel(_license));
+                    ActivateItemAsync(new ActivationViewModel(_license));
                     break;
                 case LicenseStatus.Invalid:
-                    ActivateItem(new InformationViewModel(_license));
+                    ActivateItemAsync(new InformationViewModel(_license));
                     break;
                 case LicenseStatus.IsPresent:
-                    ActivateItem(byLicenseChange ? (IScreen)new CongratsViewModel() : new InformationViewModel(_license));
+                    ActivateItemAsync(byLicenseChange ? (IScreen)new CongratsViewModel() : new InformationViewModel(_license));
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -17,14 +17,11 @@ using Dorrimex.Core.Filters;
 using Dorrimex.Core.Messages;
 using Dorrimex.Enums;
 using Dorrimex.Framework;
-using Dorrimex.Framework.Execution;
 using Dorrimex.Framework.Licensing;
 using Dorrimex.Framework.Logging;
 using Dorrimex.ViewModels.Content.Utilities;
-using Dorrimex.ViewModels.Elements.Base;
 using Dorrimex.ViewModels.Utilities;
 using Caliburn.Micro;
-using Zalrevel.Windows.Media;
 using Calnovik.Shared;
 using Dorrimex.Properties;
 using Dorrimex.Services.Implementations;
@@ -315,7 +312,7 @@ namespace Dorrimex.ViewModels.Content
 
         public void OnGroupsListBoxLoaded(ListBox listBox) => _groupsListBox = listBox;
 
-        public void Handle(LicenseReloadedMessage message) => NotifyOfPropertyChange(nameof(HasAdvancedLicense));
+        public async Task HandleAsync(LicenseReloadedMessage message, CancellationToken cancellationToken) => NotifyOfPropertyChange(nameof(HasAdvancedLicense));
 
         #endregion
 
@@ -390,7 +387,7 @@ namespace Dorrimex.ViewModels.Content
 
         public void ActivateResultsPage() => ViewMode = DuplicatesViewMode.Groups;
             
-        public void Handle(DuplicatorStateChangedMessage message) => RefreshView();
+        public async Task HandleAsync(DuplicatorStateChangedMessage message, CancellationToken cancellationToken) => RefreshView();
 
         /// <summary>
         /// A group that is being verified cannot be removed. Removing an obsolete group lowers the
@@ -618,16 +615,16 @@ namespace Dorrimex.ViewModels.Content
 
         #region Overrides
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            _eventAggregator.Subscribe(this);
+            _eventAggregator.SubscribeOnPublishedThread(this);
             RefreshView();
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             _eventAggregator.Unsubscribe(this);
 
             // Cancellation and handler removal happen only on close. Plain deactivation only

@@ -2,10 +2,11 @@ using Dorrimex.Core;
 using Dorrimex.Enums;
 using Dorrimex.Framework;
 using Dorrimex.Framework.Licensing;
-using Dorrimex.Resources;
 using Dorrimex.Services.Interfaces;
 using Caliburn.Micro;
 using System.Collections;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
@@ -99,16 +100,16 @@ namespace Dorrimex.ViewModels.Content
             BrowseUp();
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             SetCurrentLocationOnParentView(CurrentDirectory?.FullName);
 
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
 
             SetCurrentLocationOnParentView(null);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -13,7 +14,6 @@ using System.Windows.Input;
 using Dorrimex.Core;
 using Dorrimex.Core.Notifications;
 using Dorrimex.Enums;
-using Dorrimex.Extensions;
 using Dorrimex.Framework;
 using Dorrimex.Framework.Extensions;
 using Dorrimex.Framework.FileSystem;
@@ -240,9 +240,9 @@ namespace Dorrimex.ViewModels.Content
 			ExploreElement(element, true);
 		}
 
-		protected override void OnInitialize()
+		protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
 		{
-			base.OnInitialize();
+			await base.OnInitializeAsync(cancellationToken);
 			// Weak event managers keep this screen from being held alive by the collection view.
 			// The handlers are removed only on close, not on a plain deactivation.
 			PropertyChangedEventManager.AddHandler(CollectionView, OnCollectionViewRefreshChanged, nameof(CollectionView.IsRefreshing));
@@ -250,9 +250,9 @@ namespace Dorrimex.ViewModels.Content
 			CollectionChangedEventManager.AddHandler(CollectionView, OnCollectionViewChanged);
 		}
 
-		protected override void OnDeactivate(bool close)
+		protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
 		{
-			base.OnDeactivate(close);
+			await base.OnDeactivateAsync(close, cancellationToken);
 			if (close)
 			{
 				PropertyChangedEventManager.RemoveHandler(CollectionView, OnCollectionViewRefreshChanged, nameof(CollectionView.IsRefreshing));
@@ -349,7 +349,7 @@ namespace Dorrimex.ViewModels.Content
 
 		protected virtual void OnLongOperationCompleted()
 		{
-			_longOperationDvm.TryClose(true);
+			_longOperationDvm.TryCloseAsync(true);
 		}
 
 		protected void SelectCurrentListBoxItem()

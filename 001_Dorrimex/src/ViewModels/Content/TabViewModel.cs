@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -156,17 +157,17 @@ namespace Dorrimex.ViewModels.Content
             _ignoreFilterAwareEvents = false;
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
             PaneViewModel.ActivateWith(this);
             // Subscribed only while active, so an inactive tab never refilters on filter changes.
             Filters.FiltersChanged += OnFiltersChanged;
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             PaneViewModel.DeactivateWith(this);
             Filters.FiltersChanged -= OnFiltersChanged;
         }

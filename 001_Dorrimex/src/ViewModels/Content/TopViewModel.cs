@@ -2,17 +2,13 @@ using System;
 using System.Linq;
 using System.Windows;
 using Dorrimex.Core;
-using Dorrimex.Core.Extensions;
 using Dorrimex.Core.Filters;
-using Dorrimex.Core.Helpers;
 using Dorrimex.Core.Messages;
-using Dorrimex.Core.TrustedInstaller;
 using Dorrimex.Enums;
 using Dorrimex.Framework;
 using Dorrimex.Framework.Licensing;
 using Dorrimex.Properties;
 using Dorrimex.Services.Interfaces;
-using Dorrimex.ViewModels.Dialogs;
 using Caliburn.Micro;
 
 namespace Dorrimex.ViewModels.Content

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Collections;
 using System.ComponentModel;
 using System.Linq;
@@ -232,9 +234,9 @@ namespace Dorrimex.ViewModels.Settings
         /// Settings are written only on deactivation and only for strings that changed, so
         /// unchanged lists cause no settings write.
         /// </summary>
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
 
             string colExcludedFiles = _fileTypeManager.GetExcludedFilesSettingsString();
             if (!string.Equals(colExcludedFiles, _settings.ColExcludedFiles))

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -261,9 +263,9 @@ namespace Dorrimex.ViewModels.Settings
             }
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
 
             // A single save covers every edit made while the page was open; the flag is cleared so
             // another deactivation without edits does not save again.

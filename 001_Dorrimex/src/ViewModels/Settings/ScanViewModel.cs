@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using Dorrimex.Core.Messages;
 using Dorrimex.Framework.Licensing;
 using Dorrimex.Services.Interfaces;
@@ -202,7 +204,7 @@ namespace Dorrimex.ViewModels.Settings
             }
         }
 
-        public void Handle(LicenseReloadedMessage message)
+        public async Task HandleAsync(LicenseReloadedMessage message, CancellationToken cancellationToken)
         {
             // A reload may change the edition, so both the availability and the masked value are
             // raised again.
@@ -210,16 +212,16 @@ namespace Dorrimex.ViewModels.Settings
             NotifyOfPropertyChange(() => UseMft);
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             // The subscription lasts only while the page is active and is removed again on
             // deactivate.
-            _eventAggregator.Subscribe(this);
+            _eventAggregator.SubscribeOnPublishedThread(this);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             _eventAggregator.Unsubscribe(this);
         }
     }

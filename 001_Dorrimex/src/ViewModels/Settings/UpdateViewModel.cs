@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Threading.Tasks;
+using System.Threading;
 using Dorrimex.Core;
 using Dorrimex.Core.Update;
 using Dorrimex.Framework.Extensions;
@@ -90,18 +92,18 @@ namespace Dorrimex.ViewModels.Settings
             }
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
 
             // Subscribed only while active and removed on deactivation, so an inactive page does
             // not keep reacting to status events.
             _updateService.UpdateStatusChanged += OnUpdateStatusChanged;
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
 
             _updateService.UpdateStatusChanged -= OnUpdateStatusChanged;
         }

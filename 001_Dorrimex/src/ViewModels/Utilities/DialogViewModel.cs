@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.ComponentModel.DataAnnotations;
 using Dorrimex.Core;
 using Dorrimex.Framework;
@@ -93,9 +95,9 @@ namespace Dorrimex.ViewModels.Utilities
             }
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
 
             // Validates the initial content on activation so an invalid preset value shows an
             // error before the user types anything.

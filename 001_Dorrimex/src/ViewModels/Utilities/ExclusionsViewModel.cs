@@ -204,9 +204,9 @@ namespace Dorrimex.ViewModels.Utilities
         }
 
 
-        protected override async void OnInitialize()
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            base.OnInitialize();
+            await base.OnInitializeAsync(cancellationToken);
 
             List<ExclusionItem> exclusionItems = new List<ExclusionItem>();
             HashSet<int> uniqueExclusionReasons = new HashSet<int>();

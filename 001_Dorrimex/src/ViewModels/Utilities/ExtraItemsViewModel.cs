@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
@@ -87,14 +89,14 @@ namespace Dorrimex.ViewModels.Utilities
             _windowManager.ShowDialog(vm);
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             // Weak-event subscription, so items do not keep this screen alive; it must be paired
             // with the removal in OnDeactivate or handlers pile up across activations.
             Elements.Apply(x => System.ComponentModel.PropertyChangedEventManager.AddHandler(x, OnElementActionChanged, nameof(x.Action)));
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             Elements.Apply(x => System.ComponentModel.PropertyChangedEventManager.RemoveHandler(x, OnElementActionChanged, nameof(x.Action)));
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -418,7 +419,7 @@ namespace Dorrimex.ViewModels.Utilities
                     await Task.Delay(1000);
                     // Closes only after success; on failure the dialog stays open with the user's
                     // input intact.
-                    TryClose(true);
+                    TryCloseAsync(true);
                 }
                 else
                 {
@@ -548,9 +549,9 @@ namespace Dorrimex.ViewModels.Utilities
             }
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             if (AppService != null)
             {
                 AppService.PropertyChanged -= AppServicePropertyChanged;

@@ -4,6 +4,8 @@ using Dorrimex.Framework.Licensing;
 using Caliburn.Micro;
 using Dorrimex.Services.Interfaces;
 using System.Windows;
+using System.Threading.Tasks;
+using System.Threading;
 
 namespace Dorrimex.ViewModels.Utilities
 {
@@ -59,7 +61,7 @@ namespace Dorrimex.ViewModels.Utilities
 
         public void ShowLicenseActivationView()
         {
-            this.TryClose();
+            this.TryCloseAsync();
 
             dynamic settings = new System.Dynamic.ExpandoObject();
             settings.WindowStartupLocation = WindowStartupLocation.CenterScreen;

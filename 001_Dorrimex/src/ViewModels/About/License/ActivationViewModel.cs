@@ -1,13 +1,13 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Windows;
 using Dorrimex.Enums;
 using Dorrimex.Framework;
 using Dorrimex.Framework.Licensing;
-using Dorrimex.Framework.Settings;
 
 using Caliburn.Micro;
 
-using ApplicationUpdateResponseArgs = Calnovik.Client.Management.UpdateResponseArgs;
 
 namespace Dorrimex.ViewModels.About.License
 {
@@ -110,9 +110,9 @@ namespace Dorrimex.ViewModels.About.License
         /// Each activation starts with an empty key. The license state is copied before
         /// subscribing, so the view is current even if no event follows.
         /// </summary>
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
             ProductKey = string.Empty;
             IsActivating = _license.IsActivating;
             ActivationMessage = _license.LastActivationMessage.ToUpper();
@@ -122,9 +122,9 @@ namespace Dorrimex.ViewModels.About.License
         /// <summary>
         /// Unsubscribes so a deactivated screen stops updating.
         /// </summary>
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             _license.ActivatingChanged -= OnLicenseActivatingChanged;
         }
 

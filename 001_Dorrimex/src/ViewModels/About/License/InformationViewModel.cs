@@ -5,7 +5,6 @@ using Dorrimex.Framework;
 using Dorrimex.Framework.Extensions;
 using Dorrimex.Framework.Licensing;
 using Dorrimex.Properties;
-using Dorrimex.Framework.Settings;
 using Caliburn.Micro;
 
 namespace Dorrimex.ViewModels.About.License

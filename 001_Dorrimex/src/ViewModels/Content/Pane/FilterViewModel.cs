@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using System.Threading;
 using System.Linq;
 using Dorrimex.Core.Filters;
 using Dorrimex.Core.Messages;
@@ -32,7 +34,7 @@ namespace Dorrimex.ViewModels.Content.Pane
             ILicense license,
             IEventAggregator eventAggregator)
         {
-            eventAggregator.Subscribe(this);
+            eventAggregator.SubscribeOnPublishedThread(this);
 
             _license = license;
             Filters = filters;
@@ -54,7 +56,7 @@ namespace Dorrimex.ViewModels.Content.Pane
         public FilterCollection Filters { get; }
 
 
-        public void Handle(LicenseReloadedMessage message)
+        public async Task HandleAsync(LicenseReloadedMessage message, CancellationToken cancellationToken)
         {
             // Losing the advanced edition also turns filtering off, so filters a user can no
             // longer manage cannot stay active.
@@ -86,16 +88,16 @@ namespace Dorrimex.ViewModels.Content.Pane
             IoC.Get<IWindowManager>().ShowDialog(vm);
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivateAsync(cancellationToken);
             // The handler is attached only while active and removed on deactivate, so an inactive
             // pane keeps no subscription to the shared collection.
             Filters.FiltersChanged += OnFiltersChanged;
         }
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             Filters.FiltersChanged -= OnFiltersChanged;
         }
 

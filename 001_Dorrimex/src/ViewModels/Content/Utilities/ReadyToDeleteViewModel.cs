@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Shell;
 using Dorrimex.Core;
-using Dorrimex.Core.Extensions;
 using Dorrimex.Core.Messages;
 using Dorrimex.Enums;
 using Dorrimex.Framework;
@@ -59,7 +58,7 @@ namespace Dorrimex.ViewModels.Content.Utilities
             ITaskbarService taskbarService)
             : base(windowManager, collector, settings, notificationService)
         {
-            eventAggregator.Subscribe(this);
+            eventAggregator.SubscribeOnPublishedThread(this);
             TaskbarService = taskbarService;
 
             _license = license;
@@ -167,7 +166,7 @@ namespace Dorrimex.ViewModels.Content.Utilities
         }
 
 
-        public void Handle(LicenseReloadedMessage message) => NotifyOfPropertyChange(nameof(HasAdvancedLicense));
+        public async Task HandleAsync(LicenseReloadedMessage message, CancellationToken cancellationToken) => NotifyOfPropertyChange(nameof(HasAdvancedLicense));
         public override void OnListBoxSelectionChanged(IList selectedItems)
         {
             base.OnListBoxSelectionChanged(selectedItems);
@@ -224,7 +223,7 @@ namespace Dorrimex.ViewModels.Content.Utilities
             // The window closes itself once nothing is left to delete.
             if (!_elements.Any())
             {
-                TryClose(true);
+                TryCloseAsync(true);
             }
         }
 
@@ -262,9 +261,9 @@ namespace Dorrimex.ViewModels.Content.Utilities
             // ignored
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             if (close)
                 _cts?.Cancel();
         }
@@ -282,7 +281,7 @@ namespace Dorrimex.ViewModels.Content.Utilities
         /// <summary>
         /// Closing is refused while a deletion is running.
         /// </summary>
-        public override void CanClose(System.Action<bool> callback) => callback(!IsDeletion);
+        public override Task<bool> CanCloseAsync(CancellationToken cancellationToken = default) => Task.FromResult(!IsDeletion);
 
         private async void LoadDuplicates()
         {

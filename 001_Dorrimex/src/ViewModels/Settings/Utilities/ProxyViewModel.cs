@@ -1,4 +1,6 @@
 using System.ComponentModel;
+using System.Threading.Tasks;
+using System.Threading;
 using System.ComponentModel.DataAnnotations;
 using System.Security;
 using Dorrimex.Enums;
@@ -146,7 +148,7 @@ namespace Dorrimex.ViewModels.Settings.Utilities
             }
         }
 
-        public override void TryClose(bool? dialogResult = null)
+        public override Task TryCloseAsync(bool? dialogResult = null)
         {
             // Parsing happens before any write, so a failure leaves the settings untouched. This
             // relies on the port validation having passed.
@@ -165,7 +167,7 @@ namespace Dorrimex.ViewModels.Settings.Utilities
                 _settings.ProxyPassword = DataProtection.ProtectString(Password.ToPlainString());
             }
 
-            base.TryClose(dialogResult);
+            return base.TryCloseAsync(dialogResult);
         }
 
         private void ValidationHandler(object sender, PropertyChangedEventArgs args)
