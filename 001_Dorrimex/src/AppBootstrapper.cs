@@ -217,7 +217,7 @@ namespace Dorrimex
             updateService.CheckForUpdatesAsync().Forget();
 
             // Activation
-            if (_container.GetInstance<ILicense>().ProductEdition == ProductEdition.Trial)
+            if (_container.GetInstance<ILicense>().ProductEdition == ProductEdition.Free)
             {
                 // Resolved with no consumer, so this is the config-file store, not the filters
                 // one.

@@ -1,5 +1,9 @@
 using System;
 
+// Marks this build as a stable release: Global.CodeLevel is read from here, and with it the update
+// channels offered and whether usage data is sent by default.
+[assembly: Dorrimex.AppUpdatePolicy(Dorrimex.CodeLevel.Stable)]
+
 namespace Dorrimex
 {
     /// <summary>

@@ -100,7 +100,7 @@ namespace Dorrimex.Core
         FindDuplicates = args.Contains("e") || args.Contains("f");
         // "f" selects the duplicates view and also turns on duplicate finding; "e" only finds
         // duplicates.
-        DefaultView = args.Contains("f") ? Enums.DefaultView.Duplicates : Enums.DefaultView.Files;
+        DefaultView = args.Contains("f") ? Enums.DefaultView.Duplicates : Enums.DefaultView.Content;
       }
     }
 

@@ -1334,7 +1334,7 @@ namespace Dorrimex.Services.Implementations
             /// The DefaultValue attributes here are read by CreateWithDefaults and SetDefault when
             /// building defaults.
             /// </summary>
-            [DefaultValue(GridViewDensity.Compact), JsonProperty("grid.Density")]
+            [DefaultValue(GridViewDensity.High), JsonProperty("grid.Density")]
             public GridViewDensity GridViewDensity { get; set; }
 
             #endregion
