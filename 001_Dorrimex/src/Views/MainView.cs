@@ -9,7 +9,7 @@ namespace Dorrimex.Views
     public partial class MainView : DalnonexWindow
     {
         /// <summary>
-        /// Empty window that Caliburn locates from the view model with the matching name.
+        /// The main window; Caliburn locates it from MainViewModel by name and binds it by convention.
         /// </summary>
         public MainView()
         {

@@ -12,7 +12,7 @@ namespace Zalrevel.Behaviors
     public static class ScrollFade
     {
         public static readonly DependencyProperty EnableProperty =
-          DependencyProperty.RegisterAttached("Enabled", typeof(bool), typeof(ScrollFade),
+          DependencyProperty.RegisterAttached("Enable", typeof(bool), typeof(ScrollFade),
                                               new PropertyMetadata(false, new PropertyChangedCallback(EnableScrollFadeCallback)));
 
         public static readonly DependencyProperty VerticalBrushProperty =
