@@ -6,6 +6,7 @@ using Dorrimex.Framework.Extensions;
 using Dorrimex.Properties;
 using Dorrimex.Services.Interfaces;
 using Caliburn.Micro;
+using Dorrimex.Core;
 using Dorrimex.ViewModels.Utilities;
 
 namespace Dorrimex.ViewModels.About
@@ -46,6 +47,10 @@ namespace Dorrimex.ViewModels.About
 
         public string UpdateChannelName { get; }
 
+        public string FriendlyVersion => Global.FriendlyVersion;
+
+        public string Copyright => Global.Copyright;
+
         #endregion
 
         #region ActionMethods
@@ -54,6 +59,21 @@ namespace Dorrimex.ViewModels.About
         {
             var viewModel = new ReleaseNotesViewModel();
             _windowManager.ShowDialog(viewModel);
+        }
+
+        public void ShowEulaView()
+        {
+            _windowManager.ShowDialog(IoC.Get<EulaViewModel>());
+        }
+
+        public void ShowThirdPartyNoticesView()
+        {
+            _windowManager.ShowDialog(IoC.Get<ThirdPartyNoticesViewModel>());
+        }
+
+        public void ShowDonateView()
+        {
+            _windowManager.ShowDialog(new DonateViewModel());
         }
 
         #endregion

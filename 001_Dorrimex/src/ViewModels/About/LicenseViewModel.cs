@@ -80,14 +80,14 @@ namespace Dorrimex.ViewModels.About
         /// </summary>
         public bool CanDeleteLicense => _license.Status != LicenseStatus.NotFound;
 
-        public bool CanGoToSubscriptionDetails => _license.ProductLicense != null && _license.ProductLicense.Type == ProductKeyType.Subscription;
+        public bool CanGoToSubscriptionDetails => _license.ProductLicense != null && _license.ProductLicense.Type == ProductKeyType.Annual;
 
         public bool CanGoToUpgradeLicense =>
             _license.ProductLicense == null || _license.ProductLicense.Type == ProductKeyType.Donation ||
             _license.ProductLicense.Type == ProductKeyType.Trial;
 
         public bool CanGoToRestoreProductKey =>
-            _license.ProductLicense != null && (_license.ProductLicense.Type == ProductKeyType.Subscription ||
+            _license.ProductLicense != null && (_license.ProductLicense.Type == ProductKeyType.Annual ||
                                                  _license.ProductLicense.Type == ProductKeyType.Lifetime);
 
         #endregion
@@ -180,7 +180,7 @@ namespace Dorrimex.ViewModels.About
 
         /// <summary>
         /// A present license shows congratulations only after a change and shows the details
-        /// otherwise. Any status not listed throws.
+        /// otherwise. Invalid and Error show the information screen, whose callout tells them apart.
         /// </summary>
         public void Activate(bool byLicenseChange)
         {
@@ -190,6 +190,7 @@ namespace Dorrimex.ViewModels.About
                     ActivateItemAsync(new ActivationViewModel(_license));
                     break;
                 case LicenseStatus.Invalid:
+                case LicenseStatus.Error:
                     ActivateItemAsync(new InformationViewModel(_license));
                     break;
                 case LicenseStatus.IsPresent:

@@ -1,3 +1,5 @@
+using Dorrimex.Enums;
+using Dorrimex.Framework;
 using Dorrimex.Properties;
 using Caliburn.Micro;
 
@@ -8,6 +10,14 @@ namespace Dorrimex.ViewModels.Utilities
         public DonateViewModel() {
             
             this.DisplayName = Resources.Donate_Title;
+        }
+
+        /// <summary>
+        /// Opens one of the DonatePayPal* links.
+        /// </summary>
+        public void OpenDonationLink(ExternalLinks link)
+        {
+            WebHelper.OpenHyperlink(link);
         }
     }
 }

@@ -176,7 +176,7 @@ namespace Dorrimex.ViewModels.About.License
                             estimatedFillBrush = (SolidColorBrush)Application.Current.FindResource("Brush.Block.Warn");
                         }
                         break;
-                    case Calnovik.Shared.Licensing.ProductKeyType.Subscription:
+                    case Calnovik.Shared.Licensing.ProductKeyType.Annual:
                         estimatedTitle = daysLeft == 0
                             ? Resources.Licensing_LicenseExpiresToday
                             : string.Format(Resources.Licensing_SubscriptionDaysRemaining, _license.ProductLicense.DaysLeft);

@@ -98,9 +98,9 @@ namespace Dorrimex.ViewModels.About.License.Utilities
         /// <summary>
         /// Same rule as CanGoToSubscriptionDetails.
         /// </summary>
-        public bool CanShowSubscriptionDetails => _license.ProductLicense != null && _license.ProductLicense.Type == ProductKeyType.Subscription;
+        public bool CanShowSubscriptionDetails => _license.ProductLicense != null && _license.ProductLicense.Type == ProductKeyType.Annual;
 
-        public bool CanGoToSubscriptionDetails => _license.ProductLicense != null && _license.ProductLicense.Type == ProductKeyType.Subscription;
+        public bool CanGoToSubscriptionDetails => _license.ProductLicense != null && _license.ProductLicense.Type == ProductKeyType.Annual;
 
         /// <summary>
         /// Same upgrade and restore rules as in LicenseViewModel, so change both together.
@@ -109,7 +109,7 @@ namespace Dorrimex.ViewModels.About.License.Utilities
                                              _license.ProductLicense.Type == ProductKeyType.Trial;
 
         public bool CanGoToRestoreProductKey => _license.ProductLicense != null &&
-                                                (_license.ProductLicense.Type == ProductKeyType.Subscription ||
+                                                (_license.ProductLicense.Type == ProductKeyType.Annual ||
                                                  _license.ProductLicense.Type == ProductKeyType.Lifetime);
 
         #endregion
