@@ -38,6 +38,7 @@ namespace Dorrimex.ViewModels
         /// </summary>
         public SettingsViewModel()
         {
+            DisplayName = Resources.Feedback_Attachment_Settings;
             Items.Add(new GeneralViewModel
             {
                 DisplayName = Resources.Settings_Tab_General
@@ -59,8 +60,8 @@ namespace Dorrimex.ViewModels
             _notificationService = notificationService;
             _license = license;
 
-            // Uses the feedback-attachment resource as the display name rather than a settings-tab
-            // string.
+            // The window title: no settings-title resource exists, so the resource whose text is
+            // the plain word "Settings" (the feedback attachment's label) is used.
             DisplayName = Resources.Feedback_Attachment_Settings;
         }
 

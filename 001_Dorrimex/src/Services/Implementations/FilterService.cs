@@ -88,12 +88,14 @@ namespace Dorrimex.Services.Implementations
       if (!_originGroups.Contains(group))
         throw new ArgumentException("Specific filter group isn't in origin collection.");
 
-      // The group itself changes only when it needs to, but every consumer container still gets a
-      // new element on add, so adding a filter twice duplicates it in the UI.
-      if (addOrRemove && !group.Filters.Contains(filter))
-        group.Filters.Add(filter);
+      // Adding a filter the group already has, or removing one it lacks, changes nothing, so the
+      // consumer containers are left as they are too.
+      if (addOrRemove == group.Filters.Contains(filter))
+        return;
 
-      if (!addOrRemove && group.Filters.Contains(filter))
+      if (addOrRemove)
+        group.Filters.Add(filter);
+      else
         group.Filters.Remove(filter);
 
       foreach (var coll in _consumerCollections)
@@ -112,6 +114,19 @@ namespace Dorrimex.Services.Implementations
           if (fContainer is not null)
             container.Filters.Remove(fContainer);
         }
+      }
+    }
+
+    /// <inheritdoc />
+    public void RenameGroup([NotNull] FilterGroup group, string name)
+    {
+      group.Name = name;
+
+      foreach (var coll in _consumerCollections)
+      {
+        var container = coll.FirstOrDefault(g => g.Group == group);
+        if (container is not null)
+          container.DisplayName = name;
       }
     }
 
@@ -179,10 +194,10 @@ namespace Dorrimex.Services.Implementations
           }
 
           // If the filters still match the default, only something like the name changed, so it is
-          // marked Renamed; otherwise it is marked Edited.
+          // marked Renamed; otherwise it is marked Changed.
           SetGroupState(group.Id, group.Filters.SequenceEqual(defaultGroup.Filters)
             ? FilterGroupStateEnum.Renamed
-            : FilterGroupStateEnum.Edited);
+            : FilterGroupStateEnum.Changed);
         }
 
         groupsToSave.Add(group);
@@ -242,11 +257,11 @@ namespace Dorrimex.Services.Implementations
         {
           var groupState = loadedStates.TryGetValue(lGroup.Id, out var st)
             ? st.State
-            : FilterGroupStateEnum.New;
+            : FilterGroupStateEnum.Changed;
           var defaultGroup = defaultGroups.TryGetValue(lGroup.Id, out var dg) ? dg : null;
 
-          // A saved group with no stored state is treated as New, which is how user-created groups
-          // are told apart from defaults.
+          // A saved group with an id but no stored state is treated as Changed: the saved copy
+          // stands as it is.
           sGroup.State = groupState;
 
           // The icon is always taken from the built-in default and never from the saved copy.

@@ -20,6 +20,10 @@ namespace Dorrimex.Services.Interfaces
         void ChangeGroups(bool addOrRemove, FilterGroup group); // UI->Model
         void ChangeFilters(bool addOrRemove, FilterGroup group, FilterElement filter); // UI->Model
         /// <summary>
+        /// Sets the group's name and the display name of its container in every UI collection.
+        /// </summary>
+        void RenameGroup(FilterGroup group, string name); // UI->Model
+        /// <summary>
         /// keepCustoms chooses whether custom entries survive the reset.
         /// </summary>
         void ResetDefaults(bool keepCustoms);

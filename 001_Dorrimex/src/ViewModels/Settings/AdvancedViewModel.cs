@@ -188,7 +188,7 @@ namespace Dorrimex.ViewModels.Settings
             {
                 _notificationService.Notify(
                     Resources.Settings_Error_GetLogFilePath,
-                    string.Empty, nType: Core.Notifications.NotificationType.Error);
+                    string.Empty, type: Core.Notifications.NotificationType.Error);
                 return;
             }
 
@@ -196,7 +196,7 @@ namespace Dorrimex.ViewModels.Settings
             {
                 _notificationService.Notify(
                     Resources.Settings_Error_OpenLogFile,
-                    string.Empty, nType: Core.Notifications.NotificationType.Error);
+                    string.Empty, type: Core.Notifications.NotificationType.Error);
             }
         }
 
@@ -207,7 +207,7 @@ namespace Dorrimex.ViewModels.Settings
             {
                 _notificationService.Notify(
                     Resources.Settings_Error_GetLogFilePath,
-                    string.Empty, nType: Core.Notifications.NotificationType.Error);
+                    string.Empty, type: Core.Notifications.NotificationType.Error);
                 return;
             }
 
@@ -217,7 +217,7 @@ namespace Dorrimex.ViewModels.Settings
             {
                 _notificationService.Notify(
                     Resources.Settings_Error_OpenLogLocation,
-                    string.Empty, nType: Core.Notifications.NotificationType.Error);
+                    string.Empty, type: Core.Notifications.NotificationType.Error);
             }
         }
 

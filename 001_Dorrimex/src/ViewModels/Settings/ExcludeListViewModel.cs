@@ -70,8 +70,42 @@ namespace Dorrimex.ViewModels.Settings
             }
         }
 
+        /// <summary>
+        /// The search box over the file list; each change filters it through Filter.
+        /// </summary>
+        public string ExcludedFilesSearchText
+        {
+            get => _excludedFilesSearchText;
+            set
+            {
+                if (value == _excludedFilesSearchText) return;
+
+                _excludedFilesSearchText = value;
+                NotifyOfPropertyChange(nameof(ExcludedFilesSearchText));
+                Filter(value, "ExcludedFiles");
+            }
+        }
+
+        /// <summary>
+        /// The search box over the folder list; each change filters it through Filter.
+        /// </summary>
+        public string ExcludedFoldersSearchText
+        {
+            get => _excludedFoldersSearchText;
+            set
+            {
+                if (value == _excludedFoldersSearchText) return;
+
+                _excludedFoldersSearchText = value;
+                NotifyOfPropertyChange(nameof(ExcludedFoldersSearchText));
+                Filter(value, "ExcludedFolders");
+            }
+        }
+
         public void AddExcludedFolders()
         {
+            if (string.IsNullOrWhiteSpace(ManualExcludedFolders)) return;
+
             // Input is comma separated; "a, B" adds "a" and "b". Empty pieces are not dropped, so
             // a trailing comma adds an empty entry once.
             string[] folders = ManualExcludedFolders.Split(',');
@@ -100,6 +134,8 @@ namespace Dorrimex.ViewModels.Settings
 
         public void AddExcludedFiles()
         {
+            if (string.IsNullOrWhiteSpace(ManualExcludedFiles)) return;
+
             // Same rules as for folders: comma separated, trimmed, lowercased, duplicates skipped.
             string[] files = ManualExcludedFiles.Split(',');
 
@@ -196,18 +232,29 @@ namespace Dorrimex.ViewModels.Settings
         }
 
         /// <summary>
-        /// Both sources take no action; the text is not applied to either view.
+        /// Shows only the entries of the named list that hold the text, ignoring case; empty text
+        /// shows them all.
         /// </summary>
         public void Filter(string text, string source)
         {
             switch (source)
             {
                 case "ExcludedFiles":
+                    ExcludedFilesView.Filter = GetTextFilter(text);
                     break;
 
                 case "ExcludedFolders":
+                    ExcludedFoldersView.Filter = GetTextFilter(text);
                     break;
             }
+        }
+
+        private static Predicate<object> GetTextFilter(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+                return null;
+
+            return o => o is string s && s.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         public void RestoreDefaultExcludeListSettings()
@@ -274,5 +321,7 @@ namespace Dorrimex.ViewModels.Settings
         private readonly ISettingsService _settings;
         private string _manualExcludedFiles;
         private string _manualExcludedFolders;
+        private string _excludedFilesSearchText;
+        private string _excludedFoldersSearchText;
     }
 }

@@ -36,9 +36,11 @@ namespace Dorrimex.ViewModels.Settings
             _filterService = filterService;
             FilterGroupsView = CollectionViewSource.GetDefaultView(_filterService.DefaultUiCollection);
             // Switching groups clears any text filter on the newly selected group's list, so it
-            // always opens unfiltered.
+            // always opens unfiltered, and empties the search box to match.
             FilterGroupsView.CurrentChanged += (sender, args) =>
             {
+                _searchText = null;
+                NotifyOfPropertyChange(nameof(SearchText));
                 var group = GetCurrentFilterGroup();
                 if (group != null)
                 {
@@ -59,6 +61,22 @@ namespace Dorrimex.ViewModels.Settings
                 _manualFilters = value;
 
                 NotifyOfPropertyChange(nameof(ManualFilters));
+            }
+        }
+
+        /// <summary>
+        /// The search box's text; each change filters the current group's list through Filter.
+        /// </summary>
+        public string SearchText
+        {
+            get => _searchText;
+            set
+            {
+                if (value == _searchText) return;
+
+                _searchText = value;
+                NotifyOfPropertyChange(nameof(SearchText));
+                Filter(value);
             }
         }
 
@@ -107,6 +125,10 @@ namespace Dorrimex.ViewModels.Settings
         {
             var selectedGroup = GetCurrentFilterGroup()?.Group;
 
+            // With no group current or nothing typed there is nothing to add.
+            if (selectedGroup == null || string.IsNullOrWhiteSpace(ManualFilters))
+                return;
+
             // Splits only on comma followed by a space: "*.a, *.b" gives two patterns, but
             // "*.a,*.b" stays one.
             var manualFilters = ManualFilters.Split(new[] { ", " },
@@ -118,7 +140,6 @@ namespace Dorrimex.ViewModels.Settings
 
             foreach (var filter in parsedNewFilters)
             {
-                // selectedGroup is null when no group is current, and it is passed on as null.
                 _filterService.ChangeFilters(true, selectedGroup, filter);
             }
 
@@ -221,10 +242,9 @@ namespace Dorrimex.ViewModels.Settings
         {
             DoNamingAction(fgc.Group.Name, Resources.Rename, dialog =>
             {
-                // Both the stored name and the displayed name are set, keeping the list label in
-                // step without a reload.
-                fgc.Group.Name = dialog.TextBoxContent;
-                fgc.DisplayName = dialog.TextBoxContent;
+                // The service sets the stored name and the displayed name in every UI collection,
+                // keeping the list labels in step without a reload.
+                _filterService.RenameGroup(fgc.Group, dialog.TextBoxContent);
                 _hasAnyFiltersChanges = true;
             });
         }
@@ -334,6 +354,7 @@ namespace Dorrimex.ViewModels.Settings
         private readonly IWindowManager _windowManager;
         private readonly IFilterService _filterService;
         private string _manualFilters;
+        private string _searchText;
         private bool _hasAnyFiltersChanges;
     }
 }

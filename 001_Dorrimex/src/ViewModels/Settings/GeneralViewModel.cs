@@ -49,9 +49,8 @@ namespace Dorrimex.ViewModels.Settings
             get => _currentCulture;
             set
             {
-                // Throws if the binding passes null, because the call is made on the incoming
-                // value.
-                if (value.Equals(_currentCulture))
+                // A null from the binding (no selection) changes nothing.
+                if (value == null || value.Equals(_currentCulture))
                     return;
 
                 _currentCulture = value;
