@@ -63,7 +63,7 @@ namespace Dorrimex.Core
       int num1 = outputString.IndexOf(block, StringComparison.Ordinal);
       int num2 = num1;
       int startIndex = num1 + block.Length;
-      for (int index = num1 - 1; index > 0; --index)
+      for (int index = num1 - 1; index >= 0; --index)
       {
         if (!char.IsWhiteSpace(outputString[index]))
         {

@@ -183,12 +183,12 @@ namespace Dorrimex.ViewModels
         }
 
         /// <summary>
-        /// Same feedback dialog as ShowFeedback, preset to a bug report.
+        /// Same feedback dialog as ShowFeedback, preset to a problem report.
         /// </summary>
         public void ShowProblemFeedback()
         {
             var vm = IoC.Get<FeedbackViewModel>();
-            vm.ReportType = FeedbackReportType.Bug;
+            vm.ReportType = FeedbackReportType.Problem;
             _windowManager.ShowDialog(vm);
         }
 

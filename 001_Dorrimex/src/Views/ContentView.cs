@@ -8,7 +8,7 @@ namespace Dorrimex.Views
     public partial class ContentView : DalnonexWindow
     {
         /// <summary>
-        /// Empty window that Caliburn locates from the view model with the matching name.
+        /// Results window: the tabs, the side pane, the disk and recycle bin summary.
         /// </summary>
         public ContentView()
         {

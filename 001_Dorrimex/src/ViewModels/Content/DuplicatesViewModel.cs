@@ -247,6 +247,8 @@ namespace Dorrimex.ViewModels.Content
             }
         }
 
+        public SortBy[] SortByValues => (SortBy[])Enum.GetValues(typeof(SortBy));
+
         public SortBy SortBy
         {
             get => _sortBy;
@@ -574,6 +576,12 @@ namespace Dorrimex.ViewModels.Content
         public void OnDataElementChecked(ElementBase element) => RefreshByElementClick(element, true);
 
         public void OnDataElementUnchecked(ElementBase element) => RefreshByElementClick(element, false);
+
+        /// <summary>
+        /// For the view's check boxes, which call on a click only: a binding that checks a box as
+        /// its row appears must not count again. The click has already set IsChecked.
+        /// </summary>
+        public void OnDataElementClicked(ElementBase element) => RefreshByElementClick(element, element.IsChecked);
 
         public void ApplySorting()
         {

@@ -78,6 +78,8 @@ namespace Dorrimex.ViewModels.Content
 
         private DirectoryElement RootDirectory { get; }
 
+        public SizePercentType[] PercentOfTypes => (SizePercentType[])System.Enum.GetValues(typeof(SizePercentType));
+
         public SizePercentType PercentOf
         {
             get => _percentOf;

@@ -144,6 +144,18 @@ namespace Dorrimex.ViewModels.Content
 			}
 		}
 
+		/// <summary>
+		/// For the views, which hand over the key but not the list's selection: the selection is
+		/// read from the list passed to OnListBoxLoaded.
+		/// </summary>
+		public void OnListBoxPreviewKeyDown(KeyEventArgs e)
+		{
+			if (ListBox != null)
+			{
+				OnListBoxPreviewKeyDown(e, ListBox.SelectedItems);
+			}
+		}
+
 		public async void DeleteElements()
 		{
 			// When invoked as an action, Shift selects permanent deletion, the same as
@@ -176,7 +188,7 @@ namespace Dorrimex.ViewModels.Content
 							case ExeRunAction.Deny:
 								_notificationService.Notify(Resources.Exe_Notify_AllowToRun_Desc, Resources.Exe_Notify_AllowToRun_Title, NotificationType.Warning);
 								return;
-							case ExeRunAction.Confirm:
+							case ExeRunAction.Ask:
 								var isConfirmed = AskForStartExecutable(element.Name);
 								if (isConfirmed != true)
 								{
@@ -221,6 +233,17 @@ namespace Dorrimex.ViewModels.Content
 		public virtual void OnListBoxLoaded(ListBox listBox)
 		{
 			ListBox = listBox;
+		}
+
+		/// <summary>
+		/// For the views, as OnListBoxPreviewKeyDown(KeyEventArgs) is.
+		/// </summary>
+		public void OnListBoxSelectionChanged()
+		{
+			if (ListBox != null)
+			{
+				OnListBoxSelectionChanged(ListBox.SelectedItems);
+			}
 		}
 
 		public virtual void OnListBoxSelectionChanged(IList selectedItems)
@@ -586,9 +609,10 @@ namespace Dorrimex.ViewModels.Content
 					Collector.RefreshTop(Collector.TopNumber);
 				}
 
+				// With every group gone the search result reads as having found no duplicates.
 				if (groupsToDelete.Any())
 				{
-					Collector.DuplicatorState = Collector.Duplicates.Any() ? DuplicatorState.InProgress : DuplicatorState.Started;
+					Collector.DuplicatorState = Collector.Duplicates.Any() ? DuplicatorState.HasDuplicates : DuplicatorState.NoDuplicates;
 				}
 
 				Collector.RecycleBin.Refresh();
@@ -596,8 +620,9 @@ namespace Dorrimex.ViewModels.Content
 				Collector.Disks.Refresh();
 			});
 
-			// Runs after the UI-thread refresh of the bin and disk totals that it depends on.
-			Collector.RefreshPercents();
+			// Runs after the UI-thread refresh of the bin and disk totals that it depends on, and
+			// synchronously, so no later deletion changes the elements while it walks them.
+			Collector.RefreshPercents(false);
 		}
 	}
 }

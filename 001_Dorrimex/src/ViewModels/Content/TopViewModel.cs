@@ -96,6 +96,8 @@ namespace Dorrimex.ViewModels.Content
         }
 
 
+        public SizePercentType[] PercentOfTypes => (SizePercentType[])Enum.GetValues(typeof(SizePercentType));
+
         private SizePercentType _percentOf;
         public SizePercentType PercentOf
         {

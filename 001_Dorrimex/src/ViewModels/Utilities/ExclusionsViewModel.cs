@@ -26,7 +26,7 @@ namespace Dorrimex.ViewModels.Utilities
         private readonly SearchSyntax _searchSyntax;
         private readonly IList<Exclusion> _exclusions;
         private bool _isGridlinesVisible = true;
-        private GridViewDensity _gridViewDensity = GridViewDensity.Normal;
+        private GridViewDensity _gridViewDensity = GridViewDensity.Medium;
 
         public ExclusionsViewModel() {
             // design only
@@ -40,9 +40,11 @@ namespace Dorrimex.ViewModels.Utilities
             // make search syntax
             _exclusions = exclusions;
             ScSyntaxCommand scSyntaxCommand = new ScSyntaxCommand();
-            _searchSyntax = new SearchSyntax(
+            _searchSyntax = new SearchSyntax(new[]
+            {
                 // commands MUST be in correct order
-                scSyntaxCommand);
+                scSyntaxCommand
+            });
 
             // setup exclusions
             ExclusionReasons = new BindableCollection<CheckableExclusionReason>();

@@ -6,7 +6,7 @@ namespace Dorrimex.Views.Utilities
     public partial class ExtraItemsView : DalnonexWindow
     {
         /// <summary>
-        /// Empty window that Caliburn locates from the view model with the matching name.
+        /// Asks what to do with the items of a deletion that need a decision.
         /// </summary>
         public ExtraItemsView()
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
@@ -304,8 +305,9 @@ namespace Dorrimex.ViewModels.Content.Utilities
                             for (int i = _originalDuplicates.Count - 1; i > -1; i--)
                             {
                                 // A prefix match removes every duplicate under the excluded
-                                // folder; the comparison ignores case.
-                                if (_originalDuplicates[i].FullName.StartsWith(removed.FullName, StringComparison.OrdinalIgnoreCase))
+                                // folder; the comparison ignores case, and the separator keeps
+                                // C:\A from swallowing C:\AB.
+                                if (_originalDuplicates[i].FullName.StartsWith(removed.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                                 {
                                     _originalDuplicates.RemoveAt(i);
                                 }
@@ -362,6 +364,13 @@ namespace Dorrimex.ViewModels.Content.Utilities
                 investigatedDirs = parentSet;
             }
         }
+
+        /// <summary>
+        /// A folder is a full duplicate when each child is a duplicate file or a folder already
+        /// found to be a full duplicate.
+        /// </summary>
+        private static bool IsDirectoryFullDuplicate(DirectoryElement dir, HashSet<FileElement> duplicateFiles, HashSet<DirectoryElement> duplicateDirs) =>
+            dir.ChildElements.All(x => x is FileElement file ? duplicateFiles.Contains(file) : duplicateDirs.Contains(x as DirectoryElement));
 
         /// <summary>
         /// Counts the directory ancestors; a root element gives 0, and an element inside C:\A\B
@@ -423,10 +432,11 @@ namespace Dorrimex.ViewModels.Content.Utilities
             var result = dirElement.ChildElements.All(x => IsFullDuplicate(x, duplicates));
             if (result)
             {
-                // A folder that fully matches is marked Precise only when every child is Precise.
+                // A folder that fully matches is marked Precise only when every child is Precise,
+                // otherwise Possible.
                 dirElement.Accuracy = dirElement.ChildElements.All(x => x.Accuracy == DuplicateAccuracy.Precise)
                     ? DuplicateAccuracy.Precise
-                    : DuplicateAccuracy.OnlyPartialHash;
+                    : DuplicateAccuracy.Possible;
             }
 
             return result;
