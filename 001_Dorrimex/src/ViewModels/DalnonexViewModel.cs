@@ -111,7 +111,7 @@ namespace Dorrimex.ViewModels
 
         public DalnonexViewModel(INotificationService notificationService)
         {
-            _searchSyntax = new SearchSyntax(new ScSyntaxCommand());
+            _searchSyntax = new SearchSyntax(new[] { new ScSyntaxCommand() });
             _notificationService = notificationService;
             NotificationTitle = "Zalrevel";
             NotificationMessage =

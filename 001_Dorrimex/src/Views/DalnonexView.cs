@@ -9,7 +9,8 @@ namespace Dorrimex.Views
     public partial class DalnonexView : DalnonexWindow
     {
         /// <summary>
-        /// Caliburn binds the ListView named ListView to the view model's ListView member.
+        /// The ListView named ListView shows the view model's Entries through an explicit binding:
+        /// the view model has no ListView member for Caliburn to bind it to.
         /// </summary>
         public DalnonexView()
         {

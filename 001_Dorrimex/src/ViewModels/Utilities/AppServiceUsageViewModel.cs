@@ -57,7 +57,7 @@ namespace Dorrimex.ViewModels.Utilities
 
                 return JsonConvert.SerializeObject(new
                 {
-                    ReportType = FeedbackReportType.BugReport,
+                    ReportType = FeedbackReportType.Problem,
                     IncludeMetricsPacket = true,
                     IncludeScreenshot = false,
                     Title = "<user entered title>",
