@@ -25,9 +25,16 @@ namespace Dorrimex.Core
             // generic folder type.
             this.IsDrive = IsLogicalDrive(fullName);
 
-            if (!this.IsDrive)
-                return;
+            if (this.IsDrive)
+                this.SetDriveLook(fullName);
+        }
 
+        /// <summary>
+        /// Kept out of the constructor, so that folders can be made where the shell's icon and
+        /// image libraries cannot be loaded; only drives need them.
+        /// </summary>
+        private void SetDriveLook(string fullName)
+        {
             this.Name = DiskElement.GetDisplayName(new DriveInfo(fullName), out var sfi);
 
             if (sfi == null)

@@ -45,7 +45,7 @@ namespace Dorrimex.Core
 
         /// <summary>
         /// Defaults are computed once per process; on failure WrapGetInfo returns null and
-        /// SetDefaults would then dereference null.
+        /// SetDefaults then leaves the element without an icon and type.
         /// </summary>
         private static readonly ElementMetadata ExeDefaults = WrapGetInfo(() => Shell.GetSFI(".exe", false),
                                                                           "Unable to get default metadata for executable file.");
@@ -124,6 +124,18 @@ namespace Dorrimex.Core
             else
                 metadata = FileDefaults;
 
+            if (metadata != null)
+                Fill(elementBase, metadata, rewrite);
+
+            return elementBase;
+        }
+
+        /// <summary>
+        /// Kept out of SetDefaults, so that without shell metadata (where the image library cannot
+        /// be loaded) elements are still made.
+        /// </summary>
+        private static void Fill(ElementBase elementBase, ElementMetadata metadata, bool rewrite)
+        {
             // Without rewrite, only missing values are filled, so actual metadata set earlier is
             // kept.
             if (elementBase.Icon == null || rewrite)
@@ -131,8 +143,6 @@ namespace Dorrimex.Core
 
             if (string.IsNullOrEmpty(elementBase.Type) || rewrite)
                 elementBase.Type = metadata.Type;
-
-            return elementBase;
         }
 
         /// <summary>
@@ -198,14 +208,22 @@ namespace Dorrimex.Core
         {
             try
             {
-                var sfi = getInfo();
-                return new ElementMetadata { Icon = IconHelper.ConvertIconToImageSource(sfi.Icon), Type = sfi.Type };
+                return ToMetadata(getInfo());
             }
             catch (Exception exception)
             {
                 IoC.Get<ILogger>().Warn(exception, failMessage);
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Kept out of WrapGetInfo, so that where the icon and image libraries cannot be loaded
+        /// the failure is raised inside its try, when this method is compiled.
+        /// </summary>
+        private static ElementMetadata ToMetadata(ShellFileInfo sfi)
+        {
+            return new ElementMetadata { Icon = IconHelper.ConvertIconToImageSource(sfi.Icon), Type = sfi.Type };
         }
 
         /// <summary>

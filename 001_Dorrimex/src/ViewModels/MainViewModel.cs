@@ -442,29 +442,29 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
 
         // Async operation
         ScanProgress progress = new ScanProgress(
-            stageOp: dl =>
+            diskStartedHandler: dl =>
             {
                 ScanningDiskName = $"DISK {dl}";
             },
-            driveEndCallback: dl =>
+            diskCompletedHandler: dl =>
             {
                 ShowScanningBadge = false;
                 ScanningDiskName = string.Empty;
                 ScanningDiskEngine = string.Empty;
             },
-            fileStage: stage =>
+            stageHandler: stage =>
             {
-                ScanningMessage = stage.Message;
+                ScanningMessage = stage.StageName;
                 ScanningPercent = 0;
                 IsScanningIntermediate = stage.IsIntermediate;
-                ScanningDiskEngine = stage.DriverId == "NtfsDriver" ? "FAST" : string.Empty;
-                ShowScanningBadge = stage.DriverId == "DotNetDriver" || stage.DriverId == "NtfsDriver";
+                ScanningDiskEngine = stage.ExecutorName == "NtfsDriver" ? "FAST" : string.Empty;
+                ShowScanningBadge = stage.ExecutorName == "DotNetDriver" || stage.ExecutorName == "NtfsDriver";
             },
-            filePercentDone: i =>
+            percentHandler: i =>
             {
                 ScanningPercent = i;
             },
-            fileStatusOp: message =>
+            messageHandler: message =>
             {
                 ScanningMessage = message;
             });
@@ -872,25 +872,28 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
         TryCloseAsync();
     }
 
-    private static FlagsCondition? GenExcludedFileAttributes(ISettingsService settings)
+    /// <summary>
+    /// One condition per attribute, so a file with any of the ignored attributes is left out.
+    /// </summary>
+    private static ConditionGroup<Enum>? GenExcludedFileAttributes(ISettingsService settings)
     {
-        FileAttributes fileAttributes = 0;
+        var conditions = new List<Condition<Enum>>();
         if (settings.ColIgnoreHiddenFiles)
         {
-            fileAttributes |= FileAttributes.Hidden;
+            conditions.Add(new FlagsCondition(FileAttributes.Hidden));
         }
 
         if (settings.ColIgnoreProtectedFiles)
         {
-            fileAttributes |= FileAttributes.System;
+            conditions.Add(new FlagsCondition(FileAttributes.System));
         }
 
         if (settings.ColIgnoreReadOnlyFiles)
         {
-            fileAttributes |= FileAttributes.ReadOnly;
+            conditions.Add(new FlagsCondition(FileAttributes.ReadOnly));
         }
 
-        return fileAttributes != 0 ? new FlagsCondition(fileAttributes) : null;
+        return conditions.Any() ? new ConditionGroup<Enum>(conditions.ToArray(), CheckEnum.AtLeastOne) : null;
     }
 
     private static ConditionGroup<long>? GenExcludedFileSizes(ISettingsService settings)

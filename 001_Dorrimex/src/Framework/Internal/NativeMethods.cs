@@ -631,5 +631,53 @@ namespace Dorrimex.Framework.Internal
 
         [DllImport("shell32.dll")]
         public static extern void SHGetSetSettings(ref SHELLSTATE lpss, SSF dwMask, bool bSet);
+
+        internal const uint GENERIC_READ = 0x80000000;
+        internal const uint FILE_SHARE_READ = 0x00000001;
+        internal const uint FILE_SHARE_WRITE = 0x00000002;
+        internal const uint OPEN_EXISTING = 3;
+        internal const uint FILE_BEGIN = 0;
+        internal const uint FSCTL_GET_NTFS_VOLUME_DATA = 0x00090064;
+
+        /// <summary>
+        /// Output of FSCTL_GET_NTFS_VOLUME_DATA. Every field is declared so the size passed to
+        /// DeviceIoControl matches the native struct.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct NTFS_VOLUME_DATA_BUFFER
+        {
+            internal long VolumeSerialNumber;
+            internal long NumberSectors;
+            internal long TotalClusters;
+            internal long FreeClusters;
+            internal long TotalReserved;
+            internal uint BytesPerSector;
+            internal uint BytesPerCluster;
+            internal uint BytesPerFileRecordSegment;
+            internal uint ClustersPerFileRecordSegment;
+            internal long MftValidDataLength;
+            internal long MftStartLcn;
+            internal long Mft2StartLcn;
+            internal long MftZoneStart;
+            internal long MftZoneEnd;
+        }
+
+        /// <summary>
+        /// Opening a volume as "\\.\C:" needs administrator rights; reads from it must start and
+        /// end on sector boundaries.
+        /// </summary>
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        internal static extern Microsoft.Win32.SafeHandles.SafeFileHandle CreateFile(string lpFileName, uint dwDesiredAccess, uint dwShareMode,
+            IntPtr lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, IntPtr hTemplateFile);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        internal static extern bool DeviceIoControl(Microsoft.Win32.SafeHandles.SafeFileHandle hDevice, uint dwIoControlCode, IntPtr lpInBuffer,
+            uint nInBufferSize, out NTFS_VOLUME_DATA_BUFFER lpOutBuffer, uint nOutBufferSize, out uint lpBytesReturned, IntPtr lpOverlapped);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        internal static extern bool SetFilePointerEx(Microsoft.Win32.SafeHandles.SafeFileHandle hFile, long liDistanceToMove, out long lpNewFilePointer, uint dwMoveMethod);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        internal static extern bool ReadFile(Microsoft.Win32.SafeHandles.SafeFileHandle hFile, byte[] lpBuffer, uint nNumberOfBytesToRead, out uint lpNumberOfBytesRead, IntPtr lpOverlapped);
     }
 }

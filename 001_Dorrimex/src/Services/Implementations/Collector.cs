@@ -121,7 +121,7 @@ namespace Dorrimex.Services.Implementations
 
             var fsLayers = GetUniquePaths(targetPaths).Select(path => _layerFactory.InitializeLayer(path)).GroupBy(lp => lp.DeviceId).ToList();
 
-            progress.ReportStage(Resources.Fs_Collecting);
+            progress.ReportStage(Resources.Fs_Collecting, true);
 
             var entriesForLayers = new ConcurrentQueue<IReadOnlyList<FileSystemEntry>>();
 
@@ -142,7 +142,7 @@ namespace Dorrimex.Services.Implementations
                 }
             });
 
-            progress.ReportStage(Resources.Fs_Projecting);
+            progress.ReportStage(Resources.Fs_Projecting, false);
 
             var step = new PercentageProgress(p => progress.ReportPercent((int)p));
             step.ResetTotal(entriesForLayers.Sum(e => e.Count));
@@ -251,8 +251,8 @@ namespace Dorrimex.Services.Implementations
             DuplicatorState = DuplicatorState.None;
 
             // Limits are in megabytes; 5 becomes 5 * 1024 * 1024 = 5242880 bytes.
-            var fileSizeUnderInBytes = settings.FileSizeUnder * 1024 * 1024;
-            var fileSizeOverInBytes = settings.FileSizeOver * 1024 * 1024;
+            var fileSizeUnderInBytes = (long)settings.FileSizeUnder * 1024 * 1024;
+            var fileSizeOverInBytes = (long)settings.FileSizeOver * 1024 * 1024;
 
             var files = _elementCollection.Where(
                 e =>
@@ -299,7 +299,7 @@ namespace Dorrimex.Services.Implementations
 
             var duplicateGroups = new ConcurrentQueue<DuplicatesGroupBase>();
 
-            var accuracy = settings.MatchByContent ? DuplicateAccuracy.Strict : DuplicateAccuracy.Approximate;
+            var accuracy = settings.MatchByContent ? DuplicateAccuracy.Precise : DuplicateAccuracy.Possible;
 
             Parallel.ForEach(stamps, new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount, CancellationToken = ct }, (stamp, state) =>
             {
@@ -388,11 +388,11 @@ namespace Dorrimex.Services.Implementations
 
         public void SetContent(IList<ElementBase> elements, int destinationIndex)
         {
-            // The index may equal Count, yet ContentElements[Count] has no entry to index.
-            if (destinationIndex < 0 || destinationIndex > ContentElements.Count)
+            // Only an existing pane can be replaced.
+            if (destinationIndex < 0 || destinationIndex >= ContentElements.Count)
             {
                 throw new ArgumentOutOfRangeException(nameof(destinationIndex),
-                    $"Currently destination index must be within the interval from 0 to {ContentElements.Count}.");
+                    $"Currently destination index must be within the interval from 0 to {ContentElements.Count - 1}.");
             }
 
             // A null list means the scanned roots are shown.
@@ -582,18 +582,19 @@ namespace Dorrimex.Services.Implementations
             var sb = new StringBuilder();
 
             // Size always leads the stamp, so files of different sizes never match, even by
-            // content.
-            sb.Append(fileElement.Size);
+            // content. Each part ends with '|', which no file name holds, so parts cannot run
+            // into each other (12 + "3a.txt" against 123 + "a.txt").
+            sb.Append(fileElement.Size).Append('|');
 
             if (settings.MatchByName)
-                sb.Append(fileElement.Name);
+                sb.Append(fileElement.Name).Append('|');
 
             if (settings.MatchByModifiedDate)
             {
                 // The date option also adds the extension, so two files with the same modified
                 // time but different types stay apart.
-                sb.Append(fileElement.Extension);
-                sb.Append(fileElement.DateModified.Ticks);
+                sb.Append(fileElement.Extension).Append('|');
+                sb.Append(fileElement.DateModified.Ticks).Append('|');
             }
 
             if (settings.MatchByContent)
@@ -626,7 +627,7 @@ namespace Dorrimex.Services.Implementations
                     // ttlBytesRead is the running total for cumulative progress.
                     ttlBytesRead += md5.TransformBlock(buffer, 0, bytesRead, buffer, 0);
                     if (progress != null)
-                        progress.Report(progress.ReportType == ByteProgressType.PerBlockRead ? bytesRead : ttlBytesRead);
+                        progress.Report(progress.ReportType == ByteReportType.Increment ? bytesRead : ttlBytesRead);
                 } while (fs.Position < fs.Length);
                 // The empty final block only closes the hash; all data was already fed to
                 // TransformBlock.
@@ -660,10 +661,10 @@ namespace Dorrimex.Services.Implementations
                 if (xDepth == yDepth)
                     return false;
 
-                // Only a shallower x that prefixes y counts as equal, so a nested path is dropped
-                // when its ancestor is already in the set. Equal depth is never a match, so "C:\a"
-                // and "C:\ab" stay distinct.
-                return y.StartsWith(x, comparison);
+                // Only a shallower x that prefixes y up to a separator counts as equal, so a nested
+                // path is dropped when its ancestor is already in the set, while "C:\a" does not
+                // take in "C:\ab\c".
+                return y.StartsWith(x.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, comparison);
             }
 
             /// <summary>

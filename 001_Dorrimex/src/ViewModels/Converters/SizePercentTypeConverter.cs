@@ -13,8 +13,14 @@ namespace Dorrimex.ViewModels.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            // SizePercent names the disk and folder shares Drive and Directory.
             if (value is SizePercentType sizePercentType)
-                return $@"SizePercent.{sizePercentType}";
+                return sizePercentType switch
+                {
+                    SizePercentType.Disk => "SizePercent.Drive",
+                    SizePercentType.Folder => "SizePercent.Directory",
+                    _ => $@"SizePercent.{sizePercentType}"
+                };
 
             // Any other input, including null, leaves the binding's fallback in place.
             return DependencyProperty.UnsetValue;

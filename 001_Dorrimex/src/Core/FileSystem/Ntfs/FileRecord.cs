@@ -1,4 +1,5 @@
 using System.IO;
+using Dorrimex.Core.FileSystem.Ntfs.Internal;
 
 namespace Dorrimex.Core.FileSystem.Ntfs
 {
