@@ -1,4 +1,0 @@
-using System.Windows;
-
-// Control styles live in Themes/Generic.xaml of this assembly; there are no per-theme dictionaries.
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
