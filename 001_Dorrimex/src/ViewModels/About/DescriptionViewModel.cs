@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using Dorrimex.Framework;
 using Dorrimex.Framework.Extensions;
+using Dorrimex.Framework.Logging;
 using Dorrimex.Properties;
 using Dorrimex.Services.Interfaces;
 using Caliburn.Micro;
@@ -57,7 +58,8 @@ namespace Dorrimex.ViewModels.About
 
         public void ShowReleaseNotesView()
         {
-            var viewModel = new ReleaseNotesViewModel();
+            // No update metadata: the run-time constructor shows the changelog and logs a failed read.
+            var viewModel = new ReleaseNotesViewModel(IoC.Get<ILogger>(), null);
             _windowManager.ShowDialog(viewModel);
         }
 
