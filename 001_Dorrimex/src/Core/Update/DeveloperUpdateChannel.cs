@@ -21,8 +21,9 @@ namespace Dorrimex.Core.Update
       // Runs on the thread pool because the folder lookup and file read are blocking I/O.
       return await Task.Run(async () =>
       {
+        // Null when no Dropbox info.json names a folder.
         var dir = await AppHelper.GetDropboxChannelFolder(Id, ct);
-        if (!dir.Exists) throw new Exception("Dropbox folder not found.");
+        if (dir == null || !dir.Exists) throw new Exception("Dropbox folder not found.");
 
         var metadata = JsonConvert.DeserializeObject<UpdateMetadata>(File.ReadAllText(Path.Combine(dir.FullName, "update.json")));
 

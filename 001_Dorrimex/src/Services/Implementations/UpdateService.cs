@@ -230,7 +230,9 @@ namespace Dorrimex.Services.Implementations
         // LastChecked is updated only after the channel replies, so failed or canceled checks
         // leave it unchanged.
         LastChecked = DateTime.Now;
-        var version = Version.Parse(Global.VersionString);
+        // The full file version: the shortened "1.0" would count a release written "1.0.0" as newer.
+        var file = Global.FileVersion;
+        var version = new Version(file.FileMajorPart, file.FileMinorPart, file.FileBuildPart, file.FilePrivatePart);
 
         if (Version.Parse(updateMetadata.ReleaseInfo.Version) <= version)
         {
@@ -280,6 +282,8 @@ namespace Dorrimex.Services.Implementations
         UpdateStatus = UpdateStatus.DownloadingUpdate;
 
         var progress = new SimpleProgress<long>(bytes => { DownloadedBytes = bytes; });
+        // Nothing else creates the common app data folder the installer is written to.
+        Directory.CreateDirectory(Path.GetDirectoryName(_updateFilePath));
 
         if (uri.IsFile)
           await _downloader.CopyLocalFileAsync(uri.LocalPath, _updateFilePath, progress, _cts.Token)
