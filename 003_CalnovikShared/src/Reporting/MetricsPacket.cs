@@ -60,6 +60,12 @@ namespace Calnovik.Shared.Reporting
 
         public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
         {
+            // A report sent without a metrics packet holds null here: it reads back as no packet.
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+
             JObject jo = JObject.Load(reader);
             // AppId is read as text and must parse as a byte; a missing or non-numeric value
             // throws the ArgumentException below.

@@ -44,8 +44,9 @@ namespace Calnovik.Client.Reporting
                     return response.IsSuccessStatusCode;
                 }
             }
-            catch (HttpRequestException)
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
             {
+                // TaskCanceledException is the client's timeout: the service is not available.
                 return false;
             }
         }
