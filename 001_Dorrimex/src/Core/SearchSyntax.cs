@@ -79,7 +79,9 @@ namespace Dorrimex.Core
           break;
         }
       }
-      return outputString.Remove(num2, startIndex - num2);
+      // A block between two words leaves one space, so "my sc:x docs" gives "my docs".
+      string separator = num2 > 0 && startIndex < outputString.Length && !char.IsWhiteSpace(outputString[startIndex]) ? " " : string.Empty;
+      return outputString.Remove(num2, startIndex - num2).Insert(num2, separator);
     }
   }
 }

@@ -763,7 +763,7 @@ namespace Dorrimex.Services.Implementations
 
                 // Every removed element, nested ones included, is detached from its duplicate
                 // group and the group's checked count drops if it was checked, so the group counts
-                // stay right.
+                // and total size stay right.
                 foreach (var child in cascaded.Union(new[] {item}))
                 {
                     if (child.DuplicateGroup != null)
@@ -772,6 +772,7 @@ namespace Dorrimex.Services.Implementations
                         {
                             if (child.IsChecked)
                                 child.DuplicateGroup.DuplicatesCheckedCount--;
+                            child.DuplicateGroup.Size -= file.Size;
                             child.DuplicateGroup.Duplicates.Remove(file);
                             child.DuplicateGroup = null;
                         }
