@@ -23,8 +23,19 @@ namespace Dorrimex.Core
             var first = this.Duplicates.First();
             this.Name      = first.Name;
             this.Type      = first.Type;
-            this.Icon      = first.Icon;
             this.Extension = first.Extension;
+            if (first.HasIcon)
+                this.CopyIcon(first);
+        }
+
+        /// <summary>
+        /// Kept out of the constructor, so that groups can be made where the image library cannot
+        /// be loaded (reading or setting Icon loads it); a first file without an icon leaves the
+        /// group's icon null, as copying it would.
+        /// </summary>
+        private void CopyIcon(FileElement first)
+        {
+            this.Icon = first.Icon;
         }
 
         public string Stamp

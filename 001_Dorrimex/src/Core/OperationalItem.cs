@@ -13,7 +13,9 @@ namespace Dorrimex.Core
         private string          _name;
         private long            _size;
         private string          _type;
-        private ImageSource     _ico;
+        // Held as object: reading a field typed ImageSource loads the image library, which
+        // HasIcon must not need.
+        private object          _ico;
         private decimal         _percent;
         private SizePercent     _sizePercent;
         private OperationStatus _status;
@@ -65,7 +67,7 @@ namespace Dorrimex.Core
 
         public ImageSource Icon
         {
-            get { return this._ico; }
+            get { return (ImageSource)this._ico; }
             set
             {
                 // Compared by reference, so a new but equal image still raises a change.
@@ -74,6 +76,15 @@ namespace Dorrimex.Core
                 this._ico = value;
                 this.NotifyOfPropertyChange();
             }
+        }
+
+        /// <summary>
+        /// Tells whether Icon is set without reading Icon, so it can be asked where the image
+        /// library cannot be loaded.
+        /// </summary>
+        internal bool HasIcon
+        {
+            get { return this._ico != null; }
         }
 
         public OperationStatus Status
