@@ -601,6 +601,7 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
         await base.OnActivateAsync(cancellationToken);
         _settings.SettingsChanged += OnSettingsChanged;
         _updateService.UpdateStatusChanged += OnUpdateStatusChanged;
+        OnUpdateStatusChanged(null, null);
 
         HandleLicense();
     }
