@@ -38,7 +38,6 @@ namespace Dorrimex.ViewModels
         /// </summary>
         public SettingsViewModel()
         {
-            DisplayName = Resources.Feedback_Attachment_Settings;
             Items.Add(new GeneralViewModel
             {
                 DisplayName = Resources.Settings_Tab_General

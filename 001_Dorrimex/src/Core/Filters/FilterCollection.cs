@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -214,7 +215,7 @@ namespace Dorrimex.Core.Filters
             Filters = new BindableCollection<FilterElement>();
         }
 
-        private FilterGroup(string id, string name, Geometry icon, IEnumerable<FilterElement> filters)
+        private FilterGroup(string id, string name, object icon, IEnumerable<FilterElement> filters)
         {
             Id = id;
             Name = name;
@@ -253,8 +254,13 @@ namespace Dorrimex.Core.Filters
             }
         }
 
+        /// <summary>
+        /// A Geometry from the application's resources. Typed object so that no member of the
+        /// group names a WPF type: groups are then made, compared and stored (Newtonsoft reads
+        /// every property's type) where WPF's assemblies cannot be loaded.
+        /// </summary>
         [JsonIgnore]
-        public Geometry Icon { get; set; }
+        public object Icon { get; set; }
 
         [JsonProperty("filters")]
         public BindableCollection<FilterElement> Filters { get; }
@@ -373,9 +379,26 @@ namespace Dorrimex.Core.Filters
         }
 
         /// <summary>
-        /// Returns null when the resource is missing or is not a Geometry.
+        /// Returns null when the resource is missing or is not a Geometry, and where WPF's
+        /// assemblies cannot be loaded at all (never on Windows).
         /// </summary>
-        private static Geometry GetGroupIcon(string groupName) =>
+        private static object GetGroupIcon(string groupName)
+        {
+            try
+            {
+                return FindGroupIcon(groupName);
+            }
+            catch (FileNotFoundException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Kept out of GetGroupIcon, so that a missing WPF assembly is raised inside its try, when
+        /// this method is compiled.
+        /// </summary>
+        private static object FindGroupIcon(string groupName) =>
             Application.Current.TryFindResource($"Geometry.Filter.{groupName}") as Geometry;
 
         public bool Equals(FilterGroup other)

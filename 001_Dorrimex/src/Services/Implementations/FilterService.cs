@@ -244,7 +244,7 @@ namespace Dorrimex.Services.Implementations
       var defaultGroups = newDefaultGroups.ToDictionary(g => g.Id, g => g);
       var loadedStates = states.ToDictionary(c => c.GroupId, c => c);
 
-      // Defaults with no state or an Unchanged state are added up front; Renamed, Edited and
+      // Defaults with no state or an Unchanged state are added up front; Renamed, Changed and
       // Removed defaults are left out here and come back only from the saved list.
       groups.AddRange(newDefaultGroups.Where(g => !loadedStates.TryGetValue(g.Id, out var state) ||
                                                   state.State == FilterGroupStateEnum.Unchanged));

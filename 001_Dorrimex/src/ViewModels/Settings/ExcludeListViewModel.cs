@@ -70,42 +70,8 @@ namespace Dorrimex.ViewModels.Settings
             }
         }
 
-        /// <summary>
-        /// The search box over the file list; each change filters it through Filter.
-        /// </summary>
-        public string ExcludedFilesSearchText
-        {
-            get => _excludedFilesSearchText;
-            set
-            {
-                if (value == _excludedFilesSearchText) return;
-
-                _excludedFilesSearchText = value;
-                NotifyOfPropertyChange(nameof(ExcludedFilesSearchText));
-                Filter(value, "ExcludedFiles");
-            }
-        }
-
-        /// <summary>
-        /// The search box over the folder list; each change filters it through Filter.
-        /// </summary>
-        public string ExcludedFoldersSearchText
-        {
-            get => _excludedFoldersSearchText;
-            set
-            {
-                if (value == _excludedFoldersSearchText) return;
-
-                _excludedFoldersSearchText = value;
-                NotifyOfPropertyChange(nameof(ExcludedFoldersSearchText));
-                Filter(value, "ExcludedFolders");
-            }
-        }
-
         public void AddExcludedFolders()
         {
-            if (string.IsNullOrWhiteSpace(ManualExcludedFolders)) return;
-
             // Input is comma separated; "a, B" adds "a" and "b". Empty pieces are not dropped, so
             // a trailing comma adds an empty entry once.
             string[] folders = ManualExcludedFolders.Split(',');
@@ -134,8 +100,6 @@ namespace Dorrimex.ViewModels.Settings
 
         public void AddExcludedFiles()
         {
-            if (string.IsNullOrWhiteSpace(ManualExcludedFiles)) return;
-
             // Same rules as for folders: comma separated, trimmed, lowercased, duplicates skipped.
             string[] files = ManualExcludedFiles.Split(',');
 
@@ -321,7 +285,5 @@ namespace Dorrimex.ViewModels.Settings
         private readonly ISettingsService _settings;
         private string _manualExcludedFiles;
         private string _manualExcludedFolders;
-        private string _excludedFilesSearchText;
-        private string _excludedFoldersSearchText;
     }
 }

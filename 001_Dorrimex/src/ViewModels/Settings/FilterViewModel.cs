@@ -36,11 +36,9 @@ namespace Dorrimex.ViewModels.Settings
             _filterService = filterService;
             FilterGroupsView = CollectionViewSource.GetDefaultView(_filterService.DefaultUiCollection);
             // Switching groups clears any text filter on the newly selected group's list, so it
-            // always opens unfiltered, and empties the search box to match.
+            // always opens unfiltered.
             FilterGroupsView.CurrentChanged += (sender, args) =>
             {
-                _searchText = null;
-                NotifyOfPropertyChange(nameof(SearchText));
                 var group = GetCurrentFilterGroup();
                 if (group != null)
                 {
@@ -61,22 +59,6 @@ namespace Dorrimex.ViewModels.Settings
                 _manualFilters = value;
 
                 NotifyOfPropertyChange(nameof(ManualFilters));
-            }
-        }
-
-        /// <summary>
-        /// The search box's text; each change filters the current group's list through Filter.
-        /// </summary>
-        public string SearchText
-        {
-            get => _searchText;
-            set
-            {
-                if (value == _searchText) return;
-
-                _searchText = value;
-                NotifyOfPropertyChange(nameof(SearchText));
-                Filter(value);
             }
         }
 
@@ -125,10 +107,6 @@ namespace Dorrimex.ViewModels.Settings
         {
             var selectedGroup = GetCurrentFilterGroup()?.Group;
 
-            // With no group current or nothing typed there is nothing to add.
-            if (selectedGroup == null || string.IsNullOrWhiteSpace(ManualFilters))
-                return;
-
             // Splits only on comma followed by a space: "*.a, *.b" gives two patterns, but
             // "*.a,*.b" stays one.
             var manualFilters = ManualFilters.Split(new[] { ", " },
@@ -140,6 +118,7 @@ namespace Dorrimex.ViewModels.Settings
 
             foreach (var filter in parsedNewFilters)
             {
+                // selectedGroup is null when no group is current, and it is passed on as null.
                 _filterService.ChangeFilters(true, selectedGroup, filter);
             }
 
@@ -354,7 +333,6 @@ namespace Dorrimex.ViewModels.Settings
         private readonly IWindowManager _windowManager;
         private readonly IFilterService _filterService;
         private string _manualFilters;
-        private string _searchText;
         private bool _hasAnyFiltersChanges;
     }
 }

@@ -49,8 +49,9 @@ namespace Dorrimex.ViewModels.Settings
             get => _currentCulture;
             set
             {
-                // A null from the binding (no selection) changes nothing.
-                if (value == null || value.Equals(_currentCulture))
+                // Throws if the binding passes null, because the call is made on the incoming
+                // value.
+                if (value.Equals(_currentCulture))
                     return;
 
                 _currentCulture = value;
