@@ -15,32 +15,21 @@ namespace Caliburn.Micro
     /// </summary>
     public abstract class BootstrapperBase
     {
-        private bool _isInitialized;
-
         protected Application Application { get; private set; }
 
         protected void Initialize()
         {
-            if (_isInitialized)
-            {
-                return;
-            }
-
-            _isInitialized = true;
             PlatformProvider.Current = new WpfPlatformProvider();
-            AssemblySource.Instance.AddRange(SelectAssemblies().Where(a => !AssemblySource.Instance.Contains(a)));
+            AssemblySource.Instance.AddRange(SelectAssemblies());
 
             IoC.GetInstance = GetInstance;
             IoC.GetAllInstances = GetAllInstances;
             IoC.BuildUp = BuildUp;
 
             Application = Application.Current;
-            if (Application != null)
-            {
-                Application.Startup += OnStartup;
-                Application.Exit += OnExit;
-                Application.DispatcherUnhandledException += OnUnhandledException;
-            }
+            Application.Startup += OnStartup;
+            Application.Exit += OnExit;
+            Application.DispatcherUnhandledException += OnUnhandledException;
 
             Configure();
         }
@@ -91,10 +80,8 @@ namespace Caliburn.Micro
             var rootModel = IoC.GetInstance(typeof(T), null);
             IoC.Get<IWindowManager>().ShowWindow(rootModel);
 
-            if (Application != null && (rootModel as IViewAware)?.GetView() is Window window)
-            {
-                Application.MainWindow = window;
-            }
+            // Set here, since a dialog shown before it may have become the main window.
+            Application.MainWindow = (Window)((IViewAware)rootModel).GetView();
 
             return Task.CompletedTask;
         }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -26,12 +25,7 @@ namespace Caliburn.Micro
 
         private static void OnAttachChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (View.InDesignMode || !(e.NewValue is string text))
-            {
-                return;
-            }
-
-            foreach (var message in Parser.Parse(text))
+            foreach (var message in Parser.Parse((string)e.NewValue))
             {
                 var eventInfo = d.GetType().GetEvent(message.EventName)
                                 ?? throw new ArgumentException($"{d.GetType()} has no event {message.EventName}.");
@@ -68,7 +62,7 @@ namespace Caliburn.Micro
                     }
 
                     var parameters = method.GetParameters();
-                    var values = _arguments.Select((a, i) => Resolve(a, parameters[i].ParameterType, target, e)).ToArray();
+                    var values = _arguments.Select((a, i) => Resolve(a, parameters[i].ParameterType, e)).ToArray();
                     await ViewModelBinder.InvokeAsync(method, target, values);
                     return;
                 }
@@ -79,7 +73,7 @@ namespace Caliburn.Micro
             private static object DataContextOf(DependencyObject d) =>
                 (d as FrameworkElement)?.DataContext ?? (d as FrameworkContentElement)?.DataContext;
 
-            private object Resolve(string argument, Type type, object target, EventArgs e)
+            private object Resolve(string argument, Type type, EventArgs e)
             {
                 switch (argument.ToLowerInvariant())
                 {
@@ -89,8 +83,6 @@ namespace Caliburn.Micro
                         return _source;
                     case "$eventargs":
                         return e;
-                    case "$view":
-                        return (target as IViewAware)?.GetView();
                 }
 
                 var literal = argument.Length >= 2 && (argument[0] == '\'' || argument[0] == '"') && argument[argument.Length - 1] == argument[0]
@@ -112,7 +104,7 @@ namespace Caliburn.Micro
     /// <summary>
     /// Reads the <c>Message.Attach</c> syntax.
     /// </summary>
-    public static class Parser
+    internal static class Parser
     {
         private static readonly Regex MessageRegex = new Regex(
             @"^\s*\[\s*Event\s+(?<event>\w+)\s*\]\s*=\s*\[\s*Action\s+(?<method>\w+)\s*(\((?<args>.*)\))?\s*\]\s*$",

@@ -25,11 +25,7 @@ namespace Caliburn.Micro
 
         private static void OnModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(d is ContentControl contentControl) || e.OldValue == e.NewValue)
-            {
-                return;
-            }
-
+            var contentControl = (ContentControl)d;
             if (e.NewValue == null)
             {
                 contentControl.Content = null;

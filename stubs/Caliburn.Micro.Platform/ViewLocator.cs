@@ -37,11 +37,6 @@ namespace Caliburn.Micro
         /// </summary>
         public static UIElement LocateForModel(object model, DependencyObject displayLocation, object context)
         {
-            if (model is UIElement element)
-            {
-                return element;
-            }
-
             if ((model as IViewAware)?.GetView(context) is FrameworkElement cached && !(cached is Window) &&
                 cached.Parent == null)
             {
@@ -49,7 +44,7 @@ namespace Caliburn.Micro
             }
 
             var viewTypeName = GetViewTypeName(model.GetType());
-            var viewType = AssemblySource.Instance.Concat(new[] { model.GetType().Assembly })
+            var viewType = AssemblySource.Instance
                 .Select(a => a.GetType(viewTypeName))
                 .FirstOrDefault(t => t != null && typeof(UIElement).IsAssignableFrom(t) && !t.IsAbstract);
 

@@ -24,11 +24,6 @@ namespace Caliburn.Micro
 
         public static void Bind(object viewModel, DependencyObject view, object context)
         {
-            if (viewModel == view)
-            {
-                return;
-            }
-
             if (view is FrameworkElement element)
             {
                 element.DataContext = viewModel;
@@ -144,9 +139,7 @@ namespace Caliburn.Micro
 
             if (itemsControl is Selector selector)
             {
-                var single = property.Name.EndsWith("ies")
-                    ? property.Name.Substring(0, property.Name.Length - 3) + "y"
-                    : property.Name.EndsWith("s") ? property.Name.Substring(0, property.Name.Length - 1) : property.Name;
+                var single = property.Name.EndsWith("s") ? property.Name.Substring(0, property.Name.Length - 1) : property.Name;
                 var selected = new[] { "Selected", "Active", "Current" }
                     .Select(prefix => FindProperty(type, prefix + single))
                     .FirstOrDefault(p => p != null);

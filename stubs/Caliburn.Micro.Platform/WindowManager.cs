@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Data;
 
 namespace Caliburn.Micro
 {
@@ -38,24 +37,15 @@ namespace Caliburn.Micro
 
         protected virtual Window CreateWindow(object rootModel, bool isDialog, object context, IDictionary<string, object> settings)
         {
-            var view = ViewLocator.LocateForModel(rootModel, null, context);
-            ViewModelBinder.Bind(rootModel, view, context);
-
-            var window = view as Window;
-            if (window == null)
-            {
-                window = new Window { Content = view, DataContext = rootModel, SizeToContent = SizeToContent.WidthAndHeight };
-                if (rootModel is IHaveDisplayName)
-                {
-                    window.SetBinding(Window.TitleProperty, new Binding(nameof(IHaveDisplayName.DisplayName)) { Mode = BindingMode.OneWay });
-                }
-            }
+            // Every view shown in a window is a window itself.
+            var window = (Window)ViewLocator.LocateForModel(rootModel, null, context);
+            ViewModelBinder.Bind(rootModel, window, context);
 
             if (isDialog)
             {
                 Dialogs.Add(window, null);
-                var owner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive && w != window)
-                            ?? Application.Current?.MainWindow;
+                var owner = Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive && w != window)
+                            ?? Application.Current.MainWindow;
                 if (owner != null && owner != window && owner.IsVisible)
                 {
                     window.Owner = owner;

@@ -17,30 +17,21 @@ namespace Caliburn.Micro
 
         public bool PropertyChangeNotificationsOnUIThread => true;
 
-        private static Dispatcher Dispatcher => Application.Current?.Dispatcher;
-
-        private static bool CheckAccess() => Dispatcher == null || Dispatcher.CheckAccess();
+        private static Dispatcher Dispatcher => Application.Current.Dispatcher;
 
         public void BeginOnUIThread(Action action)
         {
-            if (Dispatcher == null)
-            {
-                action();
-            }
-            else
-            {
-                Dispatcher.BeginInvoke(action);
-            }
+            Dispatcher.BeginInvoke(action);
         }
 
         public Task OnUIThreadAsync(Func<Task> action)
         {
-            return CheckAccess() ? action() : Dispatcher.InvokeAsync(action).Task.Unwrap();
+            return Dispatcher.CheckAccess() ? action() : Dispatcher.InvokeAsync(action).Task.Unwrap();
         }
 
         public void OnUIThread(Action action)
         {
-            if (CheckAccess())
+            if (Dispatcher.CheckAccess())
             {
                 action();
             }
@@ -100,8 +91,7 @@ namespace Caliburn.Micro
             {
                 foreach (var view in views)
                 {
-                    var window = view as Window ?? (view as FrameworkElement)?.Parent as Window;
-                    if (window == null)
+                    if (!(view is Window window))
                     {
                         continue;
                     }

@@ -59,9 +59,7 @@ namespace ControlzEx.Windows.Shell
         public static void ShowSystemMenu(Window window, MouseButtonEventArgs e)
         {
             var position = window.PointToScreen(e.GetPosition(window));
-            var source = PresentationSource.FromVisual(window);
-            if (source?.CompositionTarget != null)
-                position = source.CompositionTarget.TransformFromDevice.Transform(position);
+            position = PresentationSource.FromVisual(window).CompositionTarget.TransformFromDevice.Transform(position);
             System.Windows.SystemCommands.ShowSystemMenu(window, position);
             e.Handled = true;
         }

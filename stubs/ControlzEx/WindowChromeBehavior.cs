@@ -23,8 +23,9 @@ namespace ControlzEx.Behaviors
             nameof(KeepBorderOnMaximize), typeof(bool), typeof(WindowChromeBehavior),
             new PropertyMetadata(true, (d, e) => ((WindowChromeBehavior)d).UpdateMaximizedBounds()));
 
+        // Bound by DalnonexWindow; WPF's WindowChrome has no such switch, so it changes nothing here.
         public static readonly DependencyProperty TryToBeFlickerFreeProperty = DependencyProperty.Register(
-            nameof(TryToBeFlickerFree), typeof(bool), typeof(WindowChromeBehavior), new PropertyMetadata(false));
+            "TryToBeFlickerFree", typeof(bool), typeof(WindowChromeBehavior), new PropertyMetadata(false));
 
         private bool enableMinimize = true;
         private bool enableMaxRestore = true;
@@ -47,12 +48,6 @@ namespace ControlzEx.Behaviors
             set => SetValue(KeepBorderOnMaximizeProperty, value);
         }
 
-        public bool TryToBeFlickerFree
-        {
-            get => (bool)GetValue(TryToBeFlickerFreeProperty);
-            set => SetValue(TryToBeFlickerFreeProperty, value);
-        }
-
         public bool EnableMinimize
         {
             get => enableMinimize;
@@ -70,12 +65,6 @@ namespace ControlzEx.Behaviors
             UpdateChrome();
             AssociatedObject.SourceInitialized += OnSourceInitialized;
             AssociatedObject.StateChanged += OnStateChanged;
-        }
-
-        protected override void OnDetaching()
-        {
-            AssociatedObject.SourceInitialized -= OnSourceInitialized;
-            AssociatedObject.StateChanged -= OnStateChanged;
         }
 
         private void OnSourceInitialized(object sender, EventArgs e)

@@ -1,6 +1,5 @@
 // Stand-in for the XAML behaviors library: the Interaction.GetBehaviors collection and the
 // Behavior<T> base that DalnonexWindow uses to attach its chrome behavior to the window.
-using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 
@@ -8,42 +7,26 @@ namespace Microsoft.Xaml.Behaviors
 {
     public abstract class Behavior : DependencyObject
     {
-        public DependencyObject AssociatedObject { get; private set; }
+        internal abstract void Attach(DependencyObject dependencyObject);
+    }
 
-        internal abstract Type AssociatedType { get; }
+    public abstract class Behavior<T> : Behavior where T : DependencyObject
+    {
+        public T AssociatedObject { get; private set; }
 
-        public void Attach(DependencyObject dependencyObject)
+        internal override void Attach(DependencyObject dependencyObject)
         {
-            if (!AssociatedType.IsInstanceOfType(dependencyObject))
-                throw new InvalidOperationException($"{GetType().Name} can only be attached to a {AssociatedType.Name}.");
-            AssociatedObject = dependencyObject;
+            AssociatedObject = (T)dependencyObject;
             OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
         }
 
         protected virtual void OnAttached()
         {
         }
-
-        protected virtual void OnDetaching()
-        {
-        }
-    }
-
-    public abstract class Behavior<T> : Behavior where T : DependencyObject
-    {
-        public new T AssociatedObject => (T)base.AssociatedObject;
-
-        internal override Type AssociatedType => typeof(T);
     }
 
     /// <summary>
-    /// Behaviors of one element: adding a behavior attaches it to the element, removing it detaches it.
+    /// Behaviors of one element: adding a behavior attaches it to the element.
     /// </summary>
     public sealed class BehaviorCollection : Collection<Behavior>
     {
@@ -58,12 +41,6 @@ namespace Microsoft.Xaml.Behaviors
         {
             base.InsertItem(index, item);
             item.Attach(owner);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Detach();
-            base.RemoveItem(index);
         }
     }
 

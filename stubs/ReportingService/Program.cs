@@ -73,11 +73,6 @@ namespace ReportingService
                     object value = path == "report"
                         ? JsonConvert.DeserializeObject<FeedbackReportBase>(json)
                         : JsonConvert.DeserializeObject<MetricsPacket>(json);
-                    if (value == null)
-                    {
-                        throw new JsonException("Empty body.");
-                    }
-
                     string file = Path.Combine(folder, $"{path}-{DateTime.UtcNow:yyyyMMddHHmmssfff}-{Guid.NewGuid():N}.json");
                     File.WriteAllText(file, JsonConvert.SerializeObject(value, Formatting.Indented));
                     Console.WriteLine($"Stored {value.GetType().Name} in {file}");

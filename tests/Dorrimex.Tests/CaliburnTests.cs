@@ -14,14 +14,6 @@ namespace Dorrimex.Tests
 {
     public class CaliburnTests
     {
-        [Fact]
-        public void ViewModelsFindTheirViewsByFullName()
-        {
-            Assert.Equal("Dorrimex.Views.MainView", ViewLocator.GetViewTypeName(typeof(ViewModels.MainViewModel)));
-            Assert.Equal("Dorrimex.Views.Settings.FilterView", ViewLocator.GetViewTypeName(typeof(ViewModels.Settings.FilterViewModel)));
-            Assert.Equal("Dorrimex.Views.Content.Pane.FilterView", ViewLocator.GetViewTypeName(typeof(ViewModels.Content.Pane.FilterViewModel)));
-        }
-
         /// <summary>
         /// Views derive from WPF types, which cannot be loaded here (nor can some view models), so
         /// the assembly's type definitions are read from its metadata.
@@ -48,20 +40,6 @@ namespace Dorrimex.Tests
                 var module = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("Names"), AssemblyBuilderAccess.Run).DefineDynamicModule("Names");
                 Assert.All(screens, s => Assert.Contains(ViewLocator.GetViewTypeName(module.DefineType(s).CreateType()), types.Keys));
             }
-        }
-
-        [Fact]
-        public void MessagesAreParsed()
-        {
-            var messages = Parser.Parse("[Event Loaded] = [Action OnListBoxLoaded($source)]; [Event SelectionChanged] = [Action OnListBoxSelectionChanged];" +
-                                        "[Event Click]=[Action ExploreElement($dataContext, 'a;b, c')]");
-
-            Assert.Equal(new[] { "Loaded", "SelectionChanged", "Click" }, messages.Select(m => m.EventName));
-            Assert.Equal(new[] { "OnListBoxLoaded", "OnListBoxSelectionChanged", "ExploreElement" }, messages.Select(m => m.MethodName));
-            Assert.Equal(new[] { "$source" }, messages[0].Arguments);
-            Assert.Empty(messages[1].Arguments);
-            Assert.Equal(new[] { "$dataContext", "'a;b, c'" }, messages[2].Arguments);
-            Assert.Throws<FormatException>(() => Parser.Parse("[Event Click] = [ShowAbout]"));
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Dorrimex.Tests
             Assert.False(new ConditionGroup<long>(conditions).Check(500));
             Assert.True(new ConditionGroup<long>(conditions, CheckEnum.OnlyOne).Check(500));
             Assert.False(new ConditionGroup<long>(conditions, CheckEnum.OnlyOne).Check(50));
-            Assert.True(new ConditionGroup<long>(conditions, CheckEnum.NoneSatisfy).Check(-1) == false);
+            Assert.False(new ConditionGroup<long>(conditions, CheckEnum.NoneSatisfy).Check(-1));
             Assert.True(new ConditionGroup<long>(conditions, CheckEnum.AtLeastOne).Check(5));
         }
 

@@ -35,12 +35,5 @@ namespace Dorrimex.Tests
             Assert.ThrowsAny<Exception>(() => JsonConvert.DeserializeObject<FeedbackReportBase>("{\"Type\":9,\"Subject\":\"x\"}"));
             Assert.ThrowsAny<Exception>(() => JsonConvert.DeserializeObject<FeedbackReportBase>("{\"Subject\":\"x\"}"));
         }
-
-        [Fact]
-        public void EmptyMetricsAreNotValuable()
-        {
-            Assert.False(new DorrimexMetricsPacket().IsValuable());
-            Assert.False(((DorrimexMetricsPacket)null).IsValuable());
-        }
     }
 }

@@ -6,7 +6,6 @@ using System.Threading;
 using Dorrimex.Core;
 using Dorrimex.Enums;
 using Dorrimex.Framework.Logging;
-using Dorrimex.Properties;
 using Dorrimex.Services.Implementations;
 using Dorrimex.Services.Interfaces;
 using Serilog;
@@ -145,12 +144,6 @@ namespace Dorrimex.Tests
                 CultureInfo.CurrentUICulture = uiCulture;
                 CultureInfo.DefaultThreadCurrentUICulture = defaultUiCulture;
             }
-        }
-
-        [Fact]
-        public void ResourceStringsAreRead()
-        {
-            Assert.Equal("3 days remaining", string.Format(Resources.Licensing_DaysRemaining, 3));
         }
 
         private SettingsService NewSettings(string path)

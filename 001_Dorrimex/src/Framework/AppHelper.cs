@@ -74,16 +74,8 @@ namespace Dorrimex.Framework
 
             using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
             {
-                if (!(key?.GetValue("ProductName") is string productName))
-                {
-                    return Environment.OSVersion.VersionString;
-                }
-
-                var release = key.GetValue("DisplayVersion") as string ?? key.GetValue("ReleaseId") as string;
-                var build = key.GetValue("CurrentBuildNumber") as string;
-                var revision = key.GetValue("UBR");
-
-                return $"{productName}{(release != null ? " " + release : "")} (build {build}{(revision != null ? "." + revision : "")})";
+                var release = key.GetValue("DisplayVersion") ?? key.GetValue("ReleaseId");
+                return $"{key.GetValue("ProductName")} {release} (build {key.GetValue("CurrentBuildNumber")}.{key.GetValue("UBR")})";
             }
         }
 

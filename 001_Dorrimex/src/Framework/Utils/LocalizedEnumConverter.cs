@@ -18,7 +18,7 @@ namespace Dorrimex.Framework.Utils
 
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            if (destinationType != typeof(string) || value == null || value.GetType() != EnumType)
+            if (destinationType != typeof(string))
             {
                 return base.ConvertTo(context, culture, value, destinationType);
             }

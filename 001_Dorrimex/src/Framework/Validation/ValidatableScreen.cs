@@ -4,15 +4,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Caliburn.Micro;
 
 namespace Dorrimex.Framework.Validation
 {
     /// <summary>
     /// A Screen that reports validation errors to its bindings, by the same rules as
-    /// ValidatablePropertyChangedBase: data annotation attributes through Validate and
-    /// ValidateProperty, or a result computed by the caller through ValidateWithFunc.
+    /// ValidatablePropertyChangedBase: data annotation attributes through Validate, or a result
+    /// computed by the caller through ValidateWithFunc.
     /// </summary>
     public class ValidatableScreen : Screen, INotifyDataErrorInfo
     {
@@ -34,20 +33,6 @@ namespace Dorrimex.Framework.Validation
             _errorsContainer.ClearErrors(propertyName);
         }
 
-        protected virtual void ValidateProperty(object propertyValue, [CallerMemberName] string propertyName = null)
-        {
-            var validationResults = new List<ValidationResult>();
-            var validationContext = new ValidationContext(this) { MemberName = propertyName };
-
-            if (Validator.TryValidateProperty(propertyValue, validationContext, validationResults))
-            {
-                _errorsContainer.ClearErrors(propertyName);
-                return;
-            }
-
-            _errorsContainer.SetErrors(propertyName, validationResults.Select(x => x.ErrorMessage));
-        }
-
         /// <summary>
         /// Sets the errors of the property from what the function returns; a null function or a
         /// successful result clears them.
@@ -64,7 +49,7 @@ namespace Dorrimex.Framework.Validation
             _errorsContainer.SetErrors(propertyName, new[] { result.ErrorMessage });
         }
 
-        protected virtual void Validate()
+        protected void Validate()
         {
             var validationResults = new List<ValidationResult>();
             Validator.TryValidateObject(this, new ValidationContext(this), validationResults, true);

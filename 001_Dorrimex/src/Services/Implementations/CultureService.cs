@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -53,18 +52,9 @@ namespace Dorrimex.Services.Implementations
         /// </summary>
         public void SetCultureFromSettings()
         {
-            CultureInfo saved = null;
-            if (!string.IsNullOrEmpty(_settings.Language))
-            {
-                try
-                {
-                    saved = CultureInfo.GetCultureInfoByIetfLanguageTag(_settings.Language);
-                }
-                catch (ArgumentException e)
-                {
-                    _logger.Warn(e, $"Saved language \"{_settings.Language}\" is not a known culture.");
-                }
-            }
+            var saved = string.IsNullOrEmpty(_settings.Language)
+                ? null
+                : CultureInfo.GetCultureInfoByIetfLanguageTag(_settings.Language);
 
             Apply(FindExisting(saved) ?? FindExisting(CultureInfo.InstalledUICulture) ?? DefaultCulture);
         }
@@ -114,27 +104,9 @@ namespace Dorrimex.Services.Implementations
         {
             var resourcesFileName = Path.GetFileNameWithoutExtension(Global.ExecutableFilePath) + ".resources.dll";
 
-            foreach (var dir in new DirectoryInfo(Global.ExecutableFolderPath).EnumerateDirectories())
-            {
-                if (!File.Exists(Path.Combine(dir.FullName, resourcesFileName)))
-                {
-                    continue;
-                }
-
-                CultureInfo culture = null;
-                try
-                {
-                    culture = CultureInfo.GetCultureInfo(dir.Name);
-                }
-                catch (CultureNotFoundException)
-                {
-                }
-
-                if (culture != null)
-                {
-                    yield return culture;
-                }
-            }
+            return new DirectoryInfo(Global.ExecutableFolderPath).EnumerateDirectories()
+                .Where(dir => File.Exists(Path.Combine(dir.FullName, resourcesFileName)))
+                .Select(dir => CultureInfo.GetCultureInfo(dir.Name));
         }
     }
 }

@@ -6,32 +6,29 @@ namespace Dorrimex.Services.Interfaces
     /// </summary>
     internal sealed class PersistentResult<T>
     {
-        private PersistentResult(PersistentResultStatus status, T value, string message)
+        private PersistentResult(PersistentResultStatus status, T value)
         {
             Status = status;
             Value = value;
-            Message = message;
         }
 
         public PersistentResultStatus Status { get; }
 
         public T Value { get; }
 
-        /// <summary>
-        /// Why the read failed, when there is more to say than the status; null otherwise.
-        /// </summary>
-        public string Message { get; }
-
         public bool IsSuccess => Status == PersistentResultStatus.Ok;
 
         public static PersistentResult<T> Success(T value)
         {
-            return new PersistentResult<T>(PersistentResultStatus.Ok, value, null);
+            return new PersistentResult<T>(PersistentResultStatus.Ok, value);
         }
 
+        /// <summary>
+        /// The store logs why a read failed; no caller reads the message, so it is not kept.
+        /// </summary>
         public static PersistentResult<T> Failure(PersistentResultStatus status, string message)
         {
-            return new PersistentResult<T>(status, default, message);
+            return new PersistentResult<T>(status, default);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Calnovik.Client.Licensing.MachineIdentifiers
     public interface IMachineIdentifier
     {
         /// <summary>
-        /// Returns the value, or an empty string when it cannot be read.
+        /// Returns the value, or an empty string when the machine reports none.
         /// </summary>
         string GetIdentifier();
     }
