@@ -21,9 +21,11 @@ namespace Dorrimex.Tests
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
         private readonly ILogger _logger = new SerilogAdapter(new LoggerConfiguration().CreateLogger());
+        private readonly Func<Type, string, object> _getInstance = IoC.GetInstance;
 
         public void Dispose()
         {
+            IoC.GetInstance = _getInstance;
             if (Directory.Exists(_root)) Directory.Delete(_root, true);
         }
 
@@ -171,8 +173,7 @@ namespace Dorrimex.Tests
         private Collector Scan()
         {
             // Element metadata logs through IoC when the shell is missing, as it is here.
-            var previous = IoC.GetInstance;
-            IoC.GetInstance = (type, key) => type == typeof(ILogger) ? _logger : previous(type, key);
+            IoC.GetInstance = (type, key) => type == typeof(ILogger) ? _logger : _getInstance(type, key);
             var collector = new Collector(_logger, new FolderLayerFactory(_logger), null, null, new EventAggregator(), null, null, new StartupArgs(_logger));
             collector.ScanData(new[] { _root }, new CollectingParameters(), CancellationToken.None, new ScanProgress(null, null, null, null, null));
             return collector;

@@ -17,7 +17,7 @@ namespace Dorrimex.Framework
 
         public void Report(T value)
         {
-            _handler?.Invoke(value);
+            _handler(value);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using Dorrimex.Core.FileSystem.Foundation;
 using Dorrimex.Framework.Logging;
@@ -12,7 +11,7 @@ namespace Dorrimex.Core.FileSystem
     /// <summary>
     /// Walks folders through System.IO. Works on any drive, but reads folder by folder.
     /// </summary>
-    internal class DotNetDriver : IFsDriver, IFsExplorer
+    internal class DotNetDriver : IFsExplorer
     {
         private const string DriverName = "DotNetDriver";
 
@@ -23,33 +22,9 @@ namespace Dorrimex.Core.FileSystem
             _logger = logger;
         }
 
-        public string Name => DriverName;
-
-        public bool IsAvailable(string driveLetter)
-        {
-            return true;
-        }
-
-        /// <summary>
-        /// Describes paths that were listed already; each path's parent is the entry of its
-        /// folder when that folder is in the list too.
-        /// </summary>
         public IReadOnlyList<FileSystemEntry> TraverseUp(IReadOnlyList<string> paths, CancellationToken ct, IStageProgress progress)
         {
-            progress.ReportStage(Resources.Fs_Collecting, false, DriverName);
-            var entries = new Dictionary<string, FileSystemEntry>(StringComparer.OrdinalIgnoreCase);
-            var sorted = paths.OrderBy(p => p.Length).ToList();
-            for (var i = 0; i < sorted.Count; i++)
-            {
-                ct.ThrowIfCancellationRequested();
-                ProgressHelper.ReportPercent(progress, i + 1, sorted.Count);
-                var path = sorted[i];
-                var parentPath = Path.GetDirectoryName(path);
-                var parent = parentPath != null && entries.TryGetValue(parentPath, out var found) ? found : null;
-                entries[path] = CreateEntry(Directory.Exists(path) ? (FileSystemInfo)new DirectoryInfo(path) : new FileInfo(path), parent);
-            }
-
-            return entries.Values.ToList();
+            throw new NotSupportedException("The .NET driver walks down from a path; no enumerator lists paths for it.");
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Dorrimex.Framework.FileSystem
         /// <summary>
         /// Opens the shell's properties dialog for the path.
         /// </summary>
-        public static bool ShowFileProperties(string path)
+        public static void ShowFileProperties(string path)
         {
             var info = new NativeMethods.SHELLEXECUTEINFO
             {
@@ -26,7 +26,7 @@ namespace Dorrimex.Framework.FileSystem
                 lpFile = path,
                 nShow = NativeMethods.SW_SHOW
             };
-            return NativeMethods.ShellExecuteEx(ref info);
+            NativeMethods.ShellExecuteEx(ref info);
         }
 
         /// <summary>

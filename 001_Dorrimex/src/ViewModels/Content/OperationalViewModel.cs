@@ -150,10 +150,7 @@ namespace Dorrimex.ViewModels.Content
 		/// </summary>
 		public void OnListBoxPreviewKeyDown(KeyEventArgs e)
 		{
-			if (ListBox != null)
-			{
-				OnListBoxPreviewKeyDown(e, ListBox.SelectedItems);
-			}
+			OnListBoxPreviewKeyDown(e, ListBox.SelectedItems);
 		}
 
 		public async void DeleteElements()
