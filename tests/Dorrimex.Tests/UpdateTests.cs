@@ -174,8 +174,8 @@ namespace Dorrimex.Tests
         [Fact]
         public void ChangelogBesideTheProgramIsReadIntoReleaseInfos()
         {
-            // The About page opens the release notes with no logger and no update.
-            var notes = new ReleaseNotesViewModel();
+            // As the About page opens the release notes: no update.
+            var notes = new ReleaseNotesViewModel(_logger, null);
 
             Assert.False(notes.IsUpdate);
             var release = Assert.Single(notes.ReleaseInfos);

@@ -43,16 +43,12 @@ namespace Dorrimex.ViewModels
 
             if (CustomScreensInit != null)
             {
+                // Callers name only the licence tab.
                 foreach (var name in CustomScreensInit)
                 {
-                    switch (name)
+                    if (name == nameof(LicenseViewModel))
                     {
-                        case nameof(DescriptionViewModel):
-                            Items.Add(DescriptionTab());
-                            break;
-                        case nameof(LicenseViewModel):
-                            Items.Add(LicenseTab());
-                            break;
+                        Items.Add(LicenseTab());
                     }
                 }
             }

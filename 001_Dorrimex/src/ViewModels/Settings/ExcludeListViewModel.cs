@@ -196,29 +196,18 @@ namespace Dorrimex.ViewModels.Settings
         }
 
         /// <summary>
-        /// Shows only the entries of the named list that hold the text, ignoring case; empty text
-        /// shows them all.
+        /// Both sources take no action; the text is not applied to either view.
         /// </summary>
         public void Filter(string text, string source)
         {
             switch (source)
             {
                 case "ExcludedFiles":
-                    ExcludedFilesView.Filter = GetTextFilter(text);
                     break;
 
                 case "ExcludedFolders":
-                    ExcludedFoldersView.Filter = GetTextFilter(text);
                     break;
             }
-        }
-
-        private static Predicate<object> GetTextFilter(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-                return null;
-
-            return o => o is string s && s.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         public void RestoreDefaultExcludeListSettings()

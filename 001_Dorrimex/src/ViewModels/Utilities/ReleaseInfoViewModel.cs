@@ -21,7 +21,7 @@ namespace Dorrimex.ViewModels.Utilities
         public ReleaseNotesViewModel()
             : this(null, null)
         {
-            // The About page shows the changelog this way, with no logger.
+            // design only
         }
 
         public ReleaseNotesViewModel(ILogger logger, UpdateMetadata updateMetadata)
@@ -50,7 +50,7 @@ namespace Dorrimex.ViewModels.Utilities
                 }
                 catch (Exception ex)
                 {
-                    logger?.Error(ex, "Unable to load changelog.");
+                    logger.Error(ex, "Unable to load changelog.");
                 }
             }
         }

@@ -17,7 +17,7 @@ namespace Dorrimex.Views.Utilities
         /// </summary>
         private void OnAttachmentsPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            (DataContext as FeedbackViewModel)?.PreviewKeyDown(e, ((ListBox)sender).SelectedItems);
+            ((FeedbackViewModel)DataContext).PreviewKeyDown(e, ((ListBox)sender).SelectedItems);
         }
     }
 }
