@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Caliburn.Micro;
 using Dorrimex.Core.Notifications;
 using Dorrimex.Framework.Logging;
 using Dorrimex.Properties;
@@ -12,8 +13,8 @@ using Dorrimex.Services.Interfaces;
 namespace Dorrimex.Services.Implementations
 {
     /// <summary>
-    /// Shows notifications stacked in the bottom right corner: of the active window of the
-    /// application when InAppPlacement is set and such a window is shown, else of the screen's
+    /// Shows notifications stacked in a corner (<see cref="Position"/>): of the active window of
+    /// the application when InAppPlacement is set and such a window is shown, else of the screen's
     /// work area, above every window. May be called from any thread, and before any window
     /// exists; a notification goes away when it is clicked or when its time runs out.
     /// </summary>
@@ -21,6 +22,8 @@ namespace Dorrimex.Services.Implementations
     {
         private const double NotificationWidth = 320;
         private const double EdgeMargin = 12;
+
+        private static readonly NotificationPosition Position = NotificationPosition.BottomRight;
 
         private readonly ILogger _logger;
 
@@ -47,23 +50,22 @@ namespace Dorrimex.Services.Implementations
         }
 
         /// <summary>
-        /// Shows a NotificationContent, the only content callers pass. A zero or negative
-        /// expiration time keeps the notification until it is clicked.
+        /// Shows a NotificationContent as its title and message, and any other content as its
+        /// view. A zero or negative expiration time keeps the notification until it is clicked.
         /// </summary>
         public void Notify(object content, TimeSpan? expirationTime = null, Action onClick = null, Action onClose = null)
         {
-            var notification = (NotificationContent)content;
             var expiration = expirationTime ?? DefaultExpirationTime;
             var inApp = InAppPlacement;
 
             try
             {
-                Post(() => Show(notification, expiration, inApp, onClick, onClose));
+                Post(() => Show(content, expiration, inApp, onClick, onClose));
             }
             catch (Exception e)
             {
                 // A process with no WPF to show it in keeps going without the notification.
-                _logger.Warn(e, $"Unable to show notification \"{notification.Message}\".");
+                _logger.Warn(e, $"Unable to show notification \"{(content as NotificationContent)?.Message ?? content}\".");
             }
         }
 
@@ -76,7 +78,7 @@ namespace Dorrimex.Services.Implementations
             Application.Current?.Dispatcher.BeginInvoke(action);
         }
 
-        private void Show(NotificationContent content, TimeSpan expiration, bool inApp, Action onClick, Action onClose)
+        private void Show(object content, TimeSpan expiration, bool inApp, Action onClick, Action onClose)
         {
             var owner = inApp
                 ? Application.Current.Windows.OfType<Window>()
@@ -165,11 +167,14 @@ namespace Dorrimex.Services.Implementations
                 area = new Rect(topLeft, new Size(owner.ActualWidth, owner.ActualHeight));
             }
 
-            host.Left = area.Right - host.ActualWidth - EdgeMargin;
-            host.Top = area.Bottom - host.ActualHeight - EdgeMargin;
+            var left = Position == NotificationPosition.TopLeft || Position == NotificationPosition.BottomLeft;
+            var top = Position == NotificationPosition.TopLeft || Position == NotificationPosition.TopRight;
+
+            host.Left = left ? area.Left + EdgeMargin : area.Right - host.ActualWidth - EdgeMargin;
+            host.Top = top ? area.Top + EdgeMargin : area.Bottom - host.ActualHeight - EdgeMargin;
         }
 
-        private static void AddItem(Window host, NotificationContent content, TimeSpan expiration, Action onClick, Action onClose)
+        private static void AddItem(Window host, object content, TimeSpan expiration, Action onClick, Action onClose)
         {
             var panel = (StackPanel)host.Content;
             var item = new Border
@@ -178,7 +183,7 @@ namespace Dorrimex.Services.Implementations
                 Margin = new Thickness(0, 4, 0, 4),
                 Padding = new Thickness(10, 8, 10, 8),
                 Background = SystemColors.WindowBrush,
-                BorderBrush = GetAccentBrush(content.Type),
+                BorderBrush = GetAccentBrush((content as NotificationContent)?.Type),
                 BorderThickness = new Thickness(4, 1, 1, 1),
                 Child = CreateView(content)
             };
@@ -215,7 +220,15 @@ namespace Dorrimex.Services.Implementations
                 timer.Start();
             }
 
-            panel.Children.Add(item);
+            // Stacked from the edge the notifications are anchored to.
+            if (Position == NotificationPosition.TopLeft || Position == NotificationPosition.TopRight)
+            {
+                panel.Children.Insert(0, item);
+            }
+            else
+            {
+                panel.Children.Add(item);
+            }
 
             if (!host.IsVisible)
             {
@@ -223,19 +236,26 @@ namespace Dorrimex.Services.Implementations
             }
         }
 
-        private static UIElement CreateView(NotificationContent notification)
+        private static UIElement CreateView(object content)
         {
-            var panel = new StackPanel();
-            if (!string.IsNullOrEmpty(notification.Title))
+            if (content is NotificationContent notification)
             {
-                panel.Children.Add(new TextBlock { Text = notification.Title, FontWeight = FontWeights.SemiBold, TextWrapping = TextWrapping.Wrap });
+                var panel = new StackPanel();
+                if (!string.IsNullOrEmpty(notification.Title))
+                {
+                    panel.Children.Add(new TextBlock { Text = notification.Title, FontWeight = FontWeights.SemiBold, TextWrapping = TextWrapping.Wrap });
+                }
+
+                panel.Children.Add(new TextBlock { Text = notification.Message, TextWrapping = TextWrapping.Wrap });
+                return panel;
             }
 
-            panel.Children.Add(new TextBlock { Text = notification.Message, TextWrapping = TextWrapping.Wrap });
-            return panel;
+            var view = ViewLocator.LocateForModel(content, null, null);
+            ViewModelBinder.Bind(content, view, null);
+            return view;
         }
 
-        private static Brush GetAccentBrush(NotificationType type)
+        private static Brush GetAccentBrush(NotificationType? type)
         {
             switch (type)
             {

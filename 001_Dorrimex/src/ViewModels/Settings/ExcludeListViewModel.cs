@@ -196,18 +196,29 @@ namespace Dorrimex.ViewModels.Settings
         }
 
         /// <summary>
-        /// Both sources take no action; the text is not applied to either view.
+        /// Shows only the entries of the named list that hold the text, ignoring case; empty text
+        /// shows them all.
         /// </summary>
         public void Filter(string text, string source)
         {
             switch (source)
             {
                 case "ExcludedFiles":
+                    ExcludedFilesView.Filter = GetTextFilter(text);
                     break;
 
                 case "ExcludedFolders":
+                    ExcludedFoldersView.Filter = GetTextFilter(text);
                     break;
             }
+        }
+
+        private static Predicate<object> GetTextFilter(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+                return null;
+
+            return o => o is string s && s.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         public void RestoreDefaultExcludeListSettings()

@@ -1,0 +1,10 @@
+namespace Dorrimex.Views.Notifications
+{
+    public partial class NotificationView
+    {
+        public NotificationView()
+        {
+            InitializeComponent();
+        }
+    }
+}
