@@ -32,6 +32,8 @@ namespace Dorrimex.Tests
             Assert.False(new ConditionGroup<long>(conditions, CheckEnum.OnlyOne).Check(50));
             Assert.False(new ConditionGroup<long>(conditions, CheckEnum.NoneSatisfy).Check(-1));
             Assert.True(new ConditionGroup<long>(conditions, CheckEnum.AtLeastOne).Check(5));
+            Assert.True(new ConditionGroup<long>().Check(5));
+            Assert.Equal("All: ", new ConditionGroup<long>().ToString());
         }
 
         [Fact]
@@ -42,6 +44,7 @@ namespace Dorrimex.Tests
             Assert.True(hidden.Check((object)(FileAttributes.Hidden | FileAttributes.Archive)));
             Assert.False(hidden.Check((object)FileAttributes.ReadOnly));
             Assert.Equal(new FlagsCondition(FileAttributes.Hidden), hidden);
+            Assert.False(((ICondition)hidden).Equals(new StringCondition(StringConditionType.Equals, "Hidden")));
         }
 
         [Fact]

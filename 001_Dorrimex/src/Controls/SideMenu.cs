@@ -16,8 +16,7 @@ namespace Dorrimex.Controls
     public class SideMenu : ListBox
     {
         /// <summary>
-        /// Width used for MenuWidth when expanded. It is also the default for ExpandedWidth, but
-        /// changing ExpandedWidth does not change MenuWidth.
+        /// Default for ExpandedWidth, the width used for MenuWidth when expanded.
         /// </summary>
         private static double ExpandedMenuWidth = 210;
         private static double CollapsedMenuWidth = 48;
@@ -106,7 +105,7 @@ namespace Dorrimex.Controls
         private static void OnIsExpandedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is SideMenu menu)
-                menu.MenuWidth = menu.IsExpanded ? ExpandedMenuWidth : CollapsedMenuWidth;
+                menu.MenuWidth = menu.IsExpanded ? menu.ExpandedWidth : CollapsedMenuWidth;
         }
     }
 }

@@ -93,6 +93,8 @@ namespace Dorrimex.Framework
             catch (Exception ex)
             {
                 _logger.Error(ex, $"Unable to get service status.");
+                Status = StatusType.False;
+                Message = Resources.AppService_NotAvailable;
             }
         }
 

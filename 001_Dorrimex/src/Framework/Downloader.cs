@@ -14,8 +14,8 @@ namespace Dorrimex.Framework
         /// <inheritdoc />
         public async Task<long?> GetSizeAsync(Uri uri, CancellationToken ct)
         {
-            // Each call creates its own HttpClient and never disposes it.
-            var httpClient = new HttpClient();
+            // Each call creates its own HttpClient and disposes it when done.
+            using var httpClient = new HttpClient();
             using (var response = await httpClient
                 .GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, ct)
                 .ConfigureAwait(false))
@@ -31,7 +31,7 @@ namespace Dorrimex.Framework
         {
             // Only the headers are awaited here, so the body can be streamed without buffering all
             // of it.
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             using (HttpResponseMessage response = await httpClient
                 .GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, ct).ConfigureAwait(false))
             {

@@ -14,7 +14,7 @@ namespace Dorrimex.Framework
     internal class ListCollectionViewEx : ListCollectionView
     {
         private bool _isRefreshing;
-        private readonly ManualResetEventSlim _mre = new ManualResetEventSlim();
+        private readonly ManualResetEventSlim _mre = new ManualResetEventSlim(true);
         private readonly SemaphoreSlim _semaphore = new SemaphoreSlim(1, 1);
 
         private CancellationTokenSource _cts = new CancellationTokenSource();
@@ -64,6 +64,8 @@ namespace Dorrimex.Framework
 
             IsRefreshing = true;
             _mre.Reset();
+            _cts = new CancellationTokenSource();
+            var token = _cts.Token;
 
             await _semaphore.WaitAsync();
 
@@ -71,8 +73,7 @@ namespace Dorrimex.Framework
             {
                 await Task.Run(() =>
                 {
-                    _cts = new CancellationTokenSource();
-                    BeforeRefreshAction?.Invoke(_cts.Token, FilterIndex);
+                    BeforeRefreshAction?.Invoke(token, FilterIndex);
                 });
             }
             catch (OperationCanceledException)

@@ -88,6 +88,9 @@ namespace Dorrimex.UserControls
                     // Each control flips its own state, so controls that differ before the key
                     // press still differ after it.
                     list.ForEach(control => control.Visibility = control.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible);
+                    // Handled keeps the handlers of other controls hooked to the same window from
+                    // flipping them back.
+                    args.Handled = true;
                 }
             };
         }

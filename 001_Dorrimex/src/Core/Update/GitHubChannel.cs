@@ -42,7 +42,7 @@ namespace Dorrimex.Core.Update
         /// </summary>
         public async Task<UpdateMetadata> GetUpdateMetadataAsync(CancellationToken ct)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/vnd.github.v3+json"));
             httpClient.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue("Mozilla", "5.0"));
 

@@ -27,9 +27,7 @@ namespace Dorrimex.Framework.Conditions
 
         public bool Equals(ICondition other)
         {
-            // A Condition<T> with a different T throws InvalidCastException here instead of
-            // returning false.
-            return InnerEquals((Condition<T>)other);
+            return other is Condition<T> condition && InnerEquals(condition);
         }
 
 

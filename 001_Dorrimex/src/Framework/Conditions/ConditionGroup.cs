@@ -10,6 +10,7 @@ namespace Dorrimex.Framework.Conditions
         public ConditionGroup()
         {
             GroupCheck = CheckEnum.All;
+            Conditions = new Condition<T>[0];
         }
 
         public ConditionGroup(Condition<T>[] conditions, CheckEnum groupCheck = CheckEnum.All)

@@ -78,8 +78,8 @@ namespace Dorrimex.Framework.Extensions
                 return;
             }
 
-            // FillBehavior.Stop drops the animated value when it ends, so Left returns to its base
-            // value unless something else sets it.
+            // FillBehavior.Stop drops the animated value when it ends, so Left's base value is set
+            // to the end value on completion.
             var da = new DoubleAnimation
             {
                 To = left,
@@ -87,6 +87,8 @@ namespace Dorrimex.Framework.Extensions
                 Duration = new Duration(TimeSpan.FromMilliseconds(100)),
                 FillBehavior = FillBehavior.Stop,
             };
+
+            da.Completed += (sender, args) => wnd.SetCurrentValue(Window.LeftProperty, left);
 
             // Freezing makes the animation immutable and shareable.
             da.Freeze();
