@@ -129,6 +129,11 @@ namespace Zalrevel.Behaviors
 			{
 				if (min != null || max != null)
 				{
+					// empty text, or a lone minus sign where negatives are allowed, is a value still
+					// being typed
+					if (content.Length == 0 || content == "-" && (min is null || min < 0))
+						return true;
+
 					// do not allow input like "0123" or "+123"
 					if (!int.TryParse(content, out int val))
 						return false;
@@ -136,13 +141,15 @@ namespace Zalrevel.Behaviors
 					if (!string.Equals(val.ToString(), content, StringComparison.OrdinalIgnoreCase))
 						return false;
 
+					// a positive value below Min may still grow to reach it as digits are typed, e.g.
+					// "1" on the way to "15" with Min 10
 					if (min is null)
 						return val <= max;
 
 					if (max is null)
-						return val >= min;
+						return val >= min || val > 0;
 
-					return val >= min && val <= max;
+					return (val >= min || val > 0) && val <= max;
 				}
 				else
 					return true;

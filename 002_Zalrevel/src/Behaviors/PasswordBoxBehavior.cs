@@ -61,8 +61,11 @@ namespace Zalrevel.Behaviors
                     }
                 }
 
-                // now, let's reattach our event
-                passwordBox.PasswordChanged += PasswordChanged;
+                // now, let's reattach our event, if Attach has it attached
+                if (GetAttach(passwordBox))
+                {
+                    passwordBox.PasswordChanged += PasswordChanged;
+                }
             }
 
             // A read-only box cannot keep reveal on; this runs on every non-null value, even an

@@ -32,7 +32,7 @@ namespace Zalrevel.Behaviors
         private static void FadeAmountChangedCallback(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             ScrollViewer scrollViewer = obj as ScrollViewer;
-            if (scrollViewer == null || !IsEnabled(scrollViewer))
+            if (scrollViewer == null || !GetEnable(scrollViewer))
             {
                 return;
             }
@@ -73,16 +73,18 @@ namespace Zalrevel.Behaviors
             }
 
             // Brushes are rebuilt only when the offset is at or just leaving either end (within
-            // 0.1), which is when an edge fade must appear or vanish; scrolling in the middle
-            // leaves them untouched.
-            if (Math.Abs(args.VerticalOffset) < 0.1 ||
+            // 0.1), or the content's extent changes, which is when an edge fade must appear or
+            // vanish; scrolling in the middle leaves them untouched.
+            if (args.ExtentHeightChange != 0 ||
+                Math.Abs(args.VerticalOffset) < 0.1 ||
                 Math.Abs(args.VerticalOffset - (args.ExtentHeight - args.ViewportHeight)) < 0.1 ||
                 Math.Abs(args.VerticalOffset - args.VerticalChange) < 0.1 ||
                 Math.Abs(args.VerticalOffset + Math.Abs(args.VerticalChange) - (args.ExtentHeight - args.ViewportHeight)) < 0.1)
             {
                 UpdateVertical(scrollViewer);
             }
-            if (Math.Abs(args.HorizontalOffset) < 0.1 ||
+            if (args.ExtentWidthChange != 0 ||
+                Math.Abs(args.HorizontalOffset) < 0.1 ||
                 Math.Abs(args.HorizontalOffset - (args.ExtentWidth - args.ViewportWidth)) < 0.1 ||
                 Math.Abs(args.HorizontalOffset - args.HorizontalChange) < 0.1 ||
                 Math.Abs(args.HorizontalOffset + Math.Abs(args.HorizontalChange) - (args.ExtentWidth - args.ViewportWidth)) < 0.1)
@@ -154,7 +156,7 @@ namespace Zalrevel.Behaviors
         {
             element.SetValue(EnableProperty, value);
         }
-        public static Boolean IsEnabled(UIElement element)
+        public static Boolean GetEnable(UIElement element)
         {
             return (Boolean)element.GetValue(EnableProperty);
         }

@@ -92,8 +92,13 @@ namespace Zalrevel.Behaviors
                 return;
             }
 
-            // Handlers are added on every change of Watermark and never removed, so setting it
-            // again on the same box adds another set of handlers.
+            // Handlers are added only when Watermark is first set, so a later change on the same
+            // box adds no second set.
+            if (e.OldValue != null)
+            {
+                return;
+            }
+
             inputBox.GotFocus += (o, args) => { CheckShowWatermark(inputBox); };
             inputBox.LostFocus += (o, args) => { CheckShowWatermark(inputBox); };
             inputBox.Loaded += (o, args) => { CheckShowWatermark(inputBox); };

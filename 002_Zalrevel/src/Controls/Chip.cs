@@ -57,10 +57,18 @@ namespace Zalrevel.Controls
           MoreMenu.Placement = PlacementMode.Bottom;
           MoreMenu.HorizontalOffset = MenuHorizontalOffset;
           MoreMenu.VerticalOffset = MenuVerticalOffset;
-          MoreMenu.Opened += (o, args) => IsMoreMenuOpen = true;
-          MoreMenu.Closed += (o, args) => IsMoreMenuOpen = false;
+          // Removed first so that loading again does not add them twice.
+          MoreMenu.Opened -= MoreMenuOpened;
+          MoreMenu.Closed -= MoreMenuClosed;
+          MoreMenu.Opened += MoreMenuOpened;
+          MoreMenu.Closed += MoreMenuClosed;
         };
     }
+
+    private void MoreMenuOpened(object o, RoutedEventArgs args) => IsMoreMenuOpen = true;
+
+    private void MoreMenuClosed(object o, RoutedEventArgs args) => IsMoreMenuOpen = false;
+
     /// <summary>
     /// No shift when system menus are right-aligned (MenuDropAlignment true). Otherwise the menu
     /// moves 4 to the left.

@@ -55,8 +55,8 @@ namespace Zalrevel.Controls
             Menu.IsOpen = true;
         };
   
-      // PlacementTarget is set only here, and OnMenuClosed reaches the toggle only through this
-      // target.
+      // PlacementTarget is set here and when Menu changes, and OnMenuClosed reaches the toggle
+      // only through this target.
       if (Menu != null)
         Menu.PlacementTarget = toggleButton;
     }
@@ -69,11 +69,12 @@ namespace Zalrevel.Controls
         menu.Placement = PlacementMode.Bottom;
         menu.HorizontalOffset = button.MenuHorizontalOffset;
         menu.VerticalOffset = button.MenuVerticalOffset;
+        menu.PlacementTarget = button.GetTemplateChild("PART_ToggleButton") as ToggleButton;
         menu.Closed += OnMenuClosed;
       }
-      else if (e.OldValue is ContextMenu oldValue)
+      if (e.OldValue is ContextMenu oldValue)
       {
-        // Clearing Menu detaches the Closed handler from the previous menu.
+        // Clearing or replacing Menu detaches the Closed handler from the previous menu.
         oldValue.Closed -= OnMenuClosed;
       }
     }

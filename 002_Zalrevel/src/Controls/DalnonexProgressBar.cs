@@ -95,8 +95,9 @@ namespace Zalrevel.Controls {
             };
 
             // The animation starts from the previous AnimatableValue, not from the Value currently
-            // shown mid-animation. Compose keeps an animation already running in the chain.
-            progressBar.BeginAnimation(ValueProperty, animation, HandoffBehavior.Compose);
+            // shown mid-animation. SnapshotAndReplace drops the previous animation, so finished
+            // ones do not pile up in the chain.
+            progressBar.BeginAnimation(ValueProperty, animation, HandoffBehavior.SnapshotAndReplace);
         }
 
         private void UpdateIndicatorVisualState(bool useTransitions) {

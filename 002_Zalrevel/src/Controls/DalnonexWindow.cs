@@ -268,8 +268,9 @@ namespace Zalrevel.Controls {
                     var x = (int)position.X;
                     var y = (int)position.Y;
                     // The lParam packs screen coordinates as y in the high word and x in the low
-                    // word. For example, x=300 and y=200 give 0x00C8012C.
-                    NativeMethods.SendMessage(windowHandle, WM.NCLBUTTONDOWN, (IntPtr)HT.CAPTION, new IntPtr((y << 16) | x));
+                    // word, x masked so a negative one keeps out of y. For example, x=300 and y=200
+                    // give 0x00C8012C.
+                    NativeMethods.SendMessage(windowHandle, WM.NCLBUTTONDOWN, (IntPtr)HT.CAPTION, new IntPtr((y << 16) | (x & 0xFFFF)));
                 }
                 else if (args.ClickCount == 2 && this.ResizeMode != ResizeMode.NoResize) {
                     args.Handled = true;

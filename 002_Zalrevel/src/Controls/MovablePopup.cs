@@ -76,6 +76,7 @@ namespace Zalrevel.Controls {
         }
 
         private void SetIsOpenBinding() {
+            if (_isOpenBinding == null) return;
             BindingOperations.SetBinding(this, IsOpenProperty, _isOpenBinding);
         }
 

@@ -147,10 +147,12 @@ namespace Zalrevel.Controls {
         /// Setting the binding again reopens the popup if IsPopupOpen is still true.
         /// </summary>
         private void ClearIsPopupOpenBinding() {
+            if (_popup == null) return;
             BindingOperations.ClearBinding(_popup, Popup.IsOpenProperty);
         }
 
         private void SetIsPopupOpenBinding() {
+            if (_popup == null) return;
             // A fresh binding each call; setting it replaces any binding already on IsOpen, so
             // repeated calls do not stack.
             var binding = new Binding {

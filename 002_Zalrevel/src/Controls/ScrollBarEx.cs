@@ -76,6 +76,8 @@ namespace Zalrevel.Controls {
 
         protected override void OnMouseLeave(MouseEventArgs e) {
             base.OnMouseLeave(e);
+            // Each leave waits the full delay again, whatever a previous leave counted.
+            _counter = 0;
             if (_timer.IsEnabled)
                 return;
             _timer.Start();

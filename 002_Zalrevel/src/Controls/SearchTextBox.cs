@@ -195,8 +195,9 @@ namespace Zalrevel.Controls {
             this.CalculateExpansion();
 
             // Clearing the text raises Search immediately without the delay, so results reset at
-            // once.
+            // once; a search still pending is dropped.
             if (!this.HasText) {
+                this._searchEventDelayTimer.Stop();
                 this.RaiseEvent(new RoutedEventArgs(SearchEvent));
                 return;
             }

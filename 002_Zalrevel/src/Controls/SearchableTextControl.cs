@@ -112,8 +112,9 @@ namespace Zalrevel.Controls {
             // TextBlock.
             var textBlock = (TextBlock)this.Template.FindName("PART_TEXT", this);
 
-            // If there is no text then just draw the outer text..
+            // If there is no text then clear the inner text block and draw the outer text..
             if (string.IsNullOrEmpty(this.Text)) {
+                textBlock.Text = string.Empty;
                 base.OnRender(drawingContext);
                 return;
             }
@@ -129,8 +130,9 @@ namespace Zalrevel.Controls {
             textBlock.Inlines.Clear();
 
             // Just bulk up searchText with empty if it's null (fail safe)
-            this.SearchText = this.SearchText ?? string.Empty;
-            this.Text = this.Text ?? string.Empty;
+            // (SetCurrentValue keeps any binding on the properties)
+            this.SetCurrentValue(SearchTextProperty, this.SearchText ?? string.Empty);
+            this.SetCurrentValue(TextProperty, this.Text ?? string.Empty);
 
             // Case-insensitive matching upper-cases both strings. Indices found in evaluateAgainst
             // are then used to cut remainingText, so both strings must be trimmed by the same
