@@ -69,11 +69,22 @@ namespace Dorrimex.Tests
         public void StoreReadsBackWhatItWrote()
         {
             var path = Path.Combine(_folder, "sub", "config.json");
-            Assert.True(new PersistentService(_logger, path).SetValue("scanSources", new[] { "/a", "/b" }));
+            var first = new PersistentService(_logger, path); // no file yet
+            Assert.True(first.SetValue("scanSources", new[] { "/a", "/b" }));
+            Assert.Equal(new[] { "/a", "/b" }, first.GetValue<string[]>("scanSources").Value);
+            var id = Guid.NewGuid();
+            first.SetValue("id", id);
+            first.SetValue("span", TimeSpan.FromMinutes(90));
+            first.SetValue("price", 12.5m);
+            first.SetValue("ratio", 0.25f);
 
             var store = new PersistentService(_logger, path);
 
             Assert.Equal(new[] { "/a", "/b" }, store.GetValue<string[]>("scanSources").Value);
+            Assert.Equal(id, store.GetValue<Guid>("id").Value);
+            Assert.Equal(TimeSpan.FromMinutes(90), store.GetValue<TimeSpan>("span").Value);
+            Assert.Equal(12.5m, store.GetValue<decimal>("price").Value);
+            Assert.Equal(0.25f, store.GetValue<float>("ratio").Value);
             Assert.Equal(PersistentResultStatus.KeyNotFound, store.GetValue<bool>("startup.hideActivationWindow").Status);
         }
 
@@ -106,6 +117,8 @@ namespace Dorrimex.Tests
                 settings.ProxyServer = "proxy.local";
                 settings.ProxyPort = 3128;
                 Assert.Equal(8080, settings.ProxyPort);
+                settings.ShowGridLines = true;
+                settings.ShowGridLines = false; // back to the stored value: the last value wins
             }
 
             Assert.Equal(new[] { new[] { "ShowGridLines" }, new[] { "ProxyServer", "ProxyPort" } }, changes);

@@ -64,12 +64,11 @@ namespace Dorrimex.Services.Implementations
         public PersistentResult<T> GetValue<T>( string key )
         {
             // A failed load leaves the store empty, so this status is checked first to keep a
-            // corrupt file from looking like a missing key.
+            // corrupt file from looking like a missing key, until SetValue stores a value.
             if ( _isLoadingFailed )
                 return PersistentResult<T>.Failure( PersistentResultStatus.Fatal , null );
 
-            // This flag stays set for the whole run, even after SetValue writes the file, so reads
-            // keep reporting FileNotFound until the service is built again.
+            // This flag stays set until SetValue stores a value, which reads then find.
             if ( _fileNotFound )
                 return PersistentResult<T>.Failure( PersistentResultStatus.FileNotFound , null );
 
@@ -95,8 +94,9 @@ namespace Dorrimex.Services.Implementations
                 else
                 {
                     // Values set during this run are still the original objects, so a plain cast
-                    // works; a T that doesn't match throws and is reported as Fatal.
-                    result = (T) value;
+                    // works; a string or double read back from the file (a Guid, TimeSpan, decimal
+                    // or float) is converted to T, and a value that doesn't convert is reported as Fatal.
+                    result = value is T || value == null ? (T) value : JToken.FromObject( value ).ToObject<T>();
                 }
             }
             catch ( Exception exception )
@@ -113,6 +113,8 @@ namespace Dorrimex.Services.Implementations
         {
             // Whatever value was stored under the key before is replaced.
             _store.AddOrUpdate( key , value , ( k , v ) => value );
+            // The store now holds what reads should find, whether or not the file was there or loaded.
+            _fileNotFound = _isLoadingFailed = false;
             return Save();
         }
 

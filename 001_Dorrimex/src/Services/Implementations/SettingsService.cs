@@ -63,17 +63,18 @@ namespace Dorrimex.Services.Implementations
         public bool IsChangingDeferred { get; private set; }
 
         /// <summary>
-        /// Every setter below follows the same order. First, an unchanged value returns early, so
-        /// there is no save and no event. Second, while a batch is open, the value is only queued
-        /// under this property's name. Otherwise, the value is stored, saved, and announced under
-        /// this property's name, unless EndDefer's replay has notifications switched off.
+        /// Every setter below follows the same order. First, outside a batch, an unchanged value
+        /// returns early, so there is no save and no event. Second, while a batch is open, the
+        /// value is only queued under this property's name, even when it is the stored one.
+        /// Otherwise, the value is stored, saved, and announced under this property's name, unless
+        /// EndDefer's replay has notifications switched off.
         /// </summary>
         public GridViewDensity GridViewDensity
         {
             get => _settings.GridViewDensity;
             set
             {
-                if (_settings.GridViewDensity == value)
+                if (_settings.GridViewDensity == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -101,7 +102,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ShowGridLines;
             set
             {
-                if (_settings.ShowGridLines == value)
+                if (_settings.ShowGridLines == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -127,7 +128,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.OpenContentMaximized;
             set
             {
-                if (_settings.OpenContentMaximized == value)
+                if (_settings.OpenContentMaximized == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -153,7 +154,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.CenterWindowWhenOpeningPane;
             set
             {
-                if (_settings.CenterWindowWhenOpeningPane == value)
+                if (_settings.CenterWindowWhenOpeningPane == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -179,7 +180,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.AnimateWindowCentering;
             set
             {
-                if (_settings.AnimateWindowCentering == value)
+                if (_settings.AnimateWindowCentering == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -205,7 +206,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.SaveScanSources;
             set
             {
-                if (_settings.SaveScanSources == value)
+                if (_settings.SaveScanSources == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -231,7 +232,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.RunScanAtStartup;
             set
             {
-                if (_settings.RunScanAtStartup == value)
+                if (_settings.RunScanAtStartup == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -257,7 +258,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.FindDuplicatesByDefault;
             set
             {
-                if (_settings.FindDuplicatesByDefault == value)
+                if (_settings.FindDuplicatesByDefault == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -283,7 +284,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.UseAdvancedModeByDefault;
             set
             {
-                if (_settings.UseAdvancedModeByDefault == value)
+                if (_settings.UseAdvancedModeByDefault == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -309,7 +310,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.UpdateAutomatically;
             set
             {
-                if (_settings.UpdateAutomatically == value)
+                if (_settings.UpdateAutomatically == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -339,7 +340,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.UpdateChannel;
             set
             {
-                if (_settings.UpdateChannel == value)
+                if (_settings.UpdateChannel == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -368,7 +369,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.DplFileSizeUnder;
             set
             {
-                if (_settings.DplFileSizeUnder == value)
+                if (_settings.DplFileSizeUnder == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -394,7 +395,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColIgnoreHiddenFiles;
             set
             {
-                if (_settings.ColIgnoreHiddenFiles == value)
+                if (_settings.ColIgnoreHiddenFiles == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -420,7 +421,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColIgnoreProtectedFiles;
             set
             {
-                if (_settings.ColIgnoreProtectedFiles == value)
+                if (_settings.ColIgnoreProtectedFiles == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -446,7 +447,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColUseMft;
             set
             {
-                if (_settings.ColUseMft == value)
+                if (_settings.ColUseMft == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -472,7 +473,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.Language;
             set
             {
-                if (_settings.Language == value)
+                if (_settings.Language == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -498,7 +499,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.DplMatchByName;
             set
             {
-                if (_settings.DplMatchByName == value)
+                if (_settings.DplMatchByName == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -524,7 +525,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.DplMatchByModifiedDate;
             set
             {
-                if (_settings.DplMatchByModifiedDate == value)
+                if (_settings.DplMatchByModifiedDate == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -550,7 +551,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.DplMatchByContent;
             set
             {
-                if (_settings.DplMatchByContent == value)
+                if (_settings.DplMatchByContent == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -576,7 +577,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColIgnoreZeroByteFiles;
             set
             {
-                if (_settings.ColIgnoreZeroByteFiles == value)
+                if (_settings.ColIgnoreZeroByteFiles == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -606,7 +607,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.DplFileSizeOver;
             set
             {
-                if (_settings.DplFileSizeOver == value)
+                if (_settings.DplFileSizeOver == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -632,7 +633,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.DplIgnoreFileSizeUnder;
             set
             {
-                if (_settings.DplIgnoreFileSizeUnder == value)
+                if (_settings.DplIgnoreFileSizeUnder == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -658,7 +659,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.DplIgnoreFileSizeOver;
             set
             {
-                if (_settings.DplIgnoreFileSizeOver == value)
+                if (_settings.DplIgnoreFileSizeOver == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -684,7 +685,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ProxyServer;
             set
             {
-                if (_settings.ProxyServer == value)
+                if (_settings.ProxyServer == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -713,7 +714,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ProxyPort;
             set
             {
-                if (_settings.ProxyPort == value)
+                if (_settings.ProxyPort == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -739,7 +740,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ProxyUseAuth;
             set
             {
-                if (_settings.ProxyUseAuth == value)
+                if (_settings.ProxyUseAuth == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -765,7 +766,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ProxyUser;
             set
             {
-                if (_settings.ProxyUser == value)
+                if (_settings.ProxyUser == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -791,7 +792,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ProxyPassword;
             set
             {
-                if (_settings.ProxyPassword == value)
+                if (_settings.ProxyPassword == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -817,7 +818,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ProxyType;
             set
             {
-                if (_settings.ProxyType == value)
+                if (_settings.ProxyType == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -843,7 +844,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ShellAddCmRun;
             set
             {
-                if (_settings.ShellAddCmRun == value)
+                if (_settings.ShellAddCmRun == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -869,7 +870,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ShellAddCmRunDrive;
             set
             {
-                if (_settings.ShellAddCmRunDrive == value)
+                if (_settings.ShellAddCmRunDrive == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -895,7 +896,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColAnalyzeAllFileTypes;
             set
             {
-                if (_settings.ColAnalyzeAllFileTypes == value)
+                if (_settings.ColAnalyzeAllFileTypes == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -921,7 +922,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColUserFileTypes;
             set
             {
-                if (_settings.ColUserFileTypes == value)
+                if (_settings.ColUserFileTypes == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -947,7 +948,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.SkipUacWarning;
             set
             {
-                if (_settings.SkipUacWarning == value)
+                if (_settings.SkipUacWarning == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -973,7 +974,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColExcludedFolders;
             set
             {
-                if (_settings.ColExcludedFolders == value)
+                if (_settings.ColExcludedFolders == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -999,7 +1000,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColExcludedFiles;
             set
             {
-                if (_settings.ColExcludedFiles == value)
+                if (_settings.ColExcludedFiles == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -1025,7 +1026,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ColIgnoreReadOnlyFiles;
             set
             {
-                if (_settings.ColIgnoreReadOnlyFiles == value)
+                if (_settings.ColIgnoreReadOnlyFiles == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -1055,7 +1056,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.SendUsageData;
             set
             {
-                if (_settings.SendUsageData == value)
+                if (_settings.SendUsageData == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -1081,7 +1082,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.WarnRecycleBinSilentlyEmptied;
             set
             {
-                if (_settings.WarnRecycleBinSilentlyEmptied == value)
+                if (_settings.WarnRecycleBinSilentlyEmptied == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -1107,7 +1108,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.ExeRunAction;
             set
             {
-                if (_settings.ExeRunAction == value)
+                if (_settings.ExeRunAction == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -1133,7 +1134,7 @@ namespace Dorrimex.Services.Implementations
             get => _settings.MinimumLogLevel;
             set
             {
-                if (_settings.MinimumLogLevel == value)
+                if (_settings.MinimumLogLevel == value && !IsChangingDeferred)
                 {
                     return;
                 }
@@ -1248,7 +1249,7 @@ namespace Dorrimex.Services.Implementations
         /// <summary>
         /// Records a change made while a batch is open, keyed by the calling setter's name. When
         /// the same property is set twice, the last value wins, and it is reported only once when
-        /// the batch ends.
+        /// the batch ends; a value set back to the stored one drops the queued change.
         /// </summary>
         private void AddDeferredChange(object value, [CallerMemberName] string propertyName = null)
         {
@@ -1259,7 +1260,10 @@ namespace Dorrimex.Services.Implementations
                 return;
             }
 
-            _deferredChanges[propertyName] = value;
+            if (Equals(GetType().GetProperty(propertyName)?.GetValue(this), value))
+                _deferredChanges.Remove(propertyName);
+            else
+                _deferredChanges[propertyName] = value;
         }
 
         /// <summary>

@@ -150,9 +150,9 @@ namespace Dorrimex.ViewModels.Settings.Utilities
 
         public override Task TryCloseAsync(bool? dialogResult = null)
         {
-            // Parsing happens before any write, so a failure leaves the settings untouched. This
-            // relies on the port validation having passed.
-            int port = int.Parse(Port);
+            // Parsing happens before any write. Port is validated only for a manual proxy (leaving
+            // manual clears its errors), so a port box left unparsable keeps the saved port.
+            int port = int.TryParse(Port, out var parsed) ? parsed : _settings.ProxyPort;
 
             // Batches the six writes so listeners see a single change.
             using (_settings.DeferChanging())
