@@ -182,6 +182,20 @@ namespace Dorrimex.Tests
             Assert.False(parameters.ExcludedFilePatterns.Check("desktop.ini"));
         }
 
+        [Fact]
+        public void IncludedExtensionsAreTheEnabledOnesOfEnabledCategories()
+        {
+            var manager = new FileTypeManager();
+            var documents = Assert.Single(manager.Categories, c => c is DocumentsFileTypeCategory);
+            documents.Extensions.Single(e => e.Value == ".pdf").IsEnabled = false;
+
+            var included = manager.GetAllIncludedExtensions();
+
+            Assert.DoesNotContain(".pdf", included);
+            Assert.Contains(".docx", included);
+            Assert.Contains(".xls", included); // old-format spreadsheets are documents
+        }
+
         private sealed class Integration : IIntegrationService
         {
             public void EnsureAdminRight(string[] appArgs) => throw new NotSupportedException();

@@ -206,9 +206,10 @@ namespace Dorrimex.Core
     [NotNull]
     public DuplicatorSettings Clone()
     {
-      // A shallow copy is enough because every field is a value type; subscribers to
-      // PropertyChanged on the original are not part of the copy's own setters' state.
-      return (DuplicatorSettings)MemberwiseClone();
+      // Built anew rather than copied member by member, so the original's PropertyChanged
+      // subscribers are not carried over to the copy.
+      return new DuplicatorSettings(_matchByName, _matchByModifiedDate, _matchByContent, _ignoreFileSizeUnder,
+        _ignoreFileSizeOver, _fileSizeUnder, _fileSizeOver);
     }
 
     #endregion

@@ -13,7 +13,7 @@ namespace Dorrimex.Core.FileTypes
 		public DocumentsFileTypeCategory()
 			: base(Resources.FileType_Documents, new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 			{
-				".txt", ".doc", ".docx", ".xsl", ".xlsx", ".xps", ".ppt", ".pptx", ".rtf", ".pdf"
+				".txt", ".doc", ".docx", ".xls", ".xlsx", ".xps", ".ppt", ".pptx", ".rtf", ".pdf"
 			})
 		{
 		}

@@ -136,11 +136,10 @@ namespace Dorrimex.Core.FileTypes
 		/// </summary>
 		public HashSet<string> GetAllIncludedExtensions()
 		{
-			// Disabled individual extensions are still included; only the category's IsEnabled
-			// filters here.
+			// Only the enabled extensions of enabled categories are included.
 			return new HashSet<string>(_categories
 				.Where(cat => cat.IsEnabled)
-				.SelectMany(cat => cat.Extensions.Select(ext => ext.Value)), StringComparer.OrdinalIgnoreCase);
+				.SelectMany(cat => cat.Extensions.Where(ext => ext.IsEnabled).Select(ext => ext.Value)), StringComparer.OrdinalIgnoreCase);
 		}
 
 		/// <summary>
@@ -204,10 +203,10 @@ namespace Dorrimex.Core.FileTypes
 		/// </summary>
 		public string GetExcludedFilesSettingsString()
 		{
-			// Except uses the default string comparer here, so a case-only change is written as
-			// one add and one removal.
-			var added = ExcludedFiles.Except(_defaultExcludedFiles).ToList();
-			var removed = _defaultExcludedFiles.Except(ExcludedFiles).ToList();
+			// Compared ignoring case, as the sets are, so a case-only change is not written as an
+			// add and a removal (which reloads as the removal alone).
+			var added = ExcludedFiles.Except(_defaultExcludedFiles, StringComparer.OrdinalIgnoreCase).ToList();
+			var removed = _defaultExcludedFiles.Except(ExcludedFiles, StringComparer.OrdinalIgnoreCase).ToList();
 
 			added.AddRange(removed.Select(excl => excl.Insert(0, "-")));
 
@@ -219,8 +218,8 @@ namespace Dorrimex.Core.FileTypes
 		/// </summary>
 		public string GetExcludedFoldersSettingsString()
 		{
-			var added = ExcludedFolders.Except(_defaultExcludedFolders).ToList();
-			var removed = _defaultExcludedFolders.Except(ExcludedFolders).ToList();
+			var added = ExcludedFolders.Except(_defaultExcludedFolders, StringComparer.OrdinalIgnoreCase).ToList();
+			var removed = _defaultExcludedFolders.Except(ExcludedFolders, StringComparer.OrdinalIgnoreCase).ToList();
 
 			added.AddRange(removed.Select(excl => excl.Insert(0, "-")));
 

@@ -357,7 +357,7 @@ namespace Dorrimex.Core.Filters
                     icon: GetGroupIcon("Documents"),
                     filters: GetFiltersFromExtensions(new[]
                     {
-                        ".txt", ".doc", ".docx", ".xsl", ".xlsx", ".xps", ".ppt", ".pptx", ".rtf", ".pdf"
+                        ".txt", ".doc", ".docx", ".xls", ".xlsx", ".xps", ".ppt", ".pptx", ".rtf", ".pdf"
                     })),
             };
         }
@@ -425,9 +425,9 @@ namespace Dorrimex.Core.Filters
         {
             unchecked
             {
-                // Filters.GetHashCode is the collection's own hash, not one built from its
-                // contents.
-                return ((Id != null ? Id.GetHashCode() : 0) * 397) ^ (Filters != null ? Filters.GetHashCode() : 0);
+                // Built from what Equals compares: the filter count stands for the filters, so
+                // groups with equal filters in distinct collections hash alike.
+                return ((Id != null ? Id.GetHashCode() : 0) * 397) ^ (Filters != null ? Filters.Count : 0);
             }
         }
     }

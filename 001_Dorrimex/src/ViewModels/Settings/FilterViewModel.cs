@@ -113,8 +113,8 @@ namespace Dorrimex.ViewModels.Settings
                 StringSplitOptions.RemoveEmptyEntries);
 
             // Patterns are trimmed and distinct before parsing, so a repeat within one input is
-            // sent once; ParseFilter throws on an entry that trims to empty.
-            var parsedNewFilters = manualFilters.Select(rf => rf.Trim()).Distinct().Select(ParseFilter);
+            // sent once; an entry that trims to empty is skipped, as ParseFilter throws on it.
+            var parsedNewFilters = manualFilters.Select(rf => rf.Trim()).Where(rf => rf.Length != 0).Distinct().Select(ParseFilter);
 
             foreach (var filter in parsedNewFilters)
             {
