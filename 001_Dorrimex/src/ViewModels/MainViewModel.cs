@@ -653,6 +653,10 @@ internal sealed class MainViewModel : ValidatableScreen, IShell, IHandle<License
             {
                 _persistentService.SetValue("scanSources", ScanSourceCollection.ScanSources.OfType<FolderScanSource>().Select(x => x.Path).ToArray());
             }
+            else
+            {
+                _persistentService.DeleteValue("scanSources");
+            }
         }
         else
         {

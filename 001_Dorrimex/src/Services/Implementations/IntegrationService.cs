@@ -180,13 +180,13 @@ namespace Dorrimex.Services.Implementations
             string icon = Global.ExecutableFilePath;
             Registry.SetValue(@"HKEY_CLASSES_ROOT\Directory\shell\Dorrimex", "", Resources.Settings_Shell_OpenWith_p2_OpenWithApp);
             Registry.SetValue(@"HKEY_CLASSES_ROOT\Directory\shell\Dorrimex", "Icon", icon);
-            // "%1" is quoted so folder paths with spaces stay one argument.
-            Registry.SetValue(@"HKEY_CLASSES_ROOT\Directory\shell\Dorrimex\command", "", $@"{icon} d ""%1""");
+            // The program path and "%1" are quoted so paths with spaces stay one argument.
+            Registry.SetValue(@"HKEY_CLASSES_ROOT\Directory\shell\Dorrimex\command", "", $@"""{icon}"" d ""%1""");
             Registry.SetValue(@"HKEY_CLASSES_ROOT\Directory\Background\shell\Dorrimex", "", Resources.Settings_Shell_OpenWith_p2_OpenWithApp);
             Registry.SetValue(@"HKEY_CLASSES_ROOT\Directory\Background\shell\Dorrimex", "Icon", icon);
             // Directory\Background applies when right-clicking empty space in a folder; %V is that
             // folder's path.
-            Registry.SetValue(@"HKEY_CLASSES_ROOT\Directory\Background\shell\Dorrimex\command", "", $@"{icon} d ""%V""");
+            Registry.SetValue(@"HKEY_CLASSES_ROOT\Directory\Background\shell\Dorrimex\command", "", $@"""{icon}"" d ""%V""");
         }
 
         private static void AddCmRunOnDrive()
@@ -195,7 +195,7 @@ namespace Dorrimex.Services.Implementations
             Registry.SetValue(@"HKEY_CLASSES_ROOT\Drive\shell\Dorrimex", "", Resources.Settings_Shell_OpenWith_p2_OpenWithApp);
             Registry.SetValue(@"HKEY_CLASSES_ROOT\Drive\shell\Dorrimex", "Icon", icon);
             // %1 is left unquoted for drives.
-            Registry.SetValue(@"HKEY_CLASSES_ROOT\Drive\shell\Dorrimex\command", "", $@"{icon} d %1");
+            Registry.SetValue(@"HKEY_CLASSES_ROOT\Drive\shell\Dorrimex\command", "", $@"""{icon}"" d %1");
         }
 
         private static void RemoveCmRun()
