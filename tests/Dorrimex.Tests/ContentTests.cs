@@ -62,6 +62,13 @@ namespace Dorrimex.Tests
             Assert.Equal(new[] { "d2", "same.txt" }, deleted.Select(e => e.Name).OrderBy(n => n));
             Assert.Single(group.Duplicates);
             Assert.Equal(8, Element(collector, _root).Size);
+
+            // A folder listed before a file inside it: the file has gone with the folder.
+            var d3 = Element(collector, Path.Combine(_root, "d3"));
+            collector.DeleteElements(new[] { d3, Element(collector, Path.Combine(_root, "d3", "same.txt")) }, true, false, false, out deleted);
+
+            Assert.Equal(new[] { "d3", "same.txt" }, deleted.Select(e => e.Name).OrderBy(n => n));
+            Assert.Equal(3, Element(collector, _root).Size);
         }
 
         [Fact]
@@ -143,6 +150,24 @@ namespace Dorrimex.Tests
             Assert.Equal(first, Kept("LatestByCreation"));
             Assert.Equal(first, Kept("EarliestByModification"));
             Assert.Equal(third, Kept("LatestByModification"));
+        }
+
+        [Fact]
+        public void ACancelledContentCheckTurnsTheGroupsNotificationsBackOn()
+        {
+            Write("d1/same.txt", "hello");
+            Write("d2/same.txt", "hello");
+            var collector = Scan();
+            collector.PickDuplicates(new DuplicatorSettings(true, false, false, false, false, 0, 0), CancellationToken.None, null);
+            var group = Assert.Single(collector.Duplicates);
+            var viewModel = (DuplicatesViewModel)RuntimeHelpers.GetUninitializedObject(typeof(DuplicatesViewModel));
+            var check = typeof(DuplicatesViewModel).GetMethod("CheckDuplicates", BindingFlags.NonPublic | BindingFlags.Instance);
+            var noStats = Array.CreateInstance(check.GetParameters()[3].ParameterType.GetGenericArguments()[0], 0);
+
+            var error = Assert.Throws<TargetInvocationException>(() => check.Invoke(viewModel, new object[] { group, null, new CancellationToken(true), noStats }));
+
+            Assert.IsAssignableFrom<OperationCanceledException>(error.InnerException);
+            Assert.True(group.Duplicates.IsNotifying);
         }
 
         [Fact]

@@ -123,7 +123,9 @@ namespace Dorrimex.ViewModels
 
             _updateService.UpdateStatusChanged += OnUpdateStatusChanged;
 
-            // An unknown default view throws instead of leaving no tab active.
+            // The default tab is opened on the first activation only; later ones keep the tab the
+            // user chose. An unknown default view throws instead of leaving no tab active.
+            if (ActiveItem != null) return;
             switch (_defaultView)
             {
                 case DefaultView.Top:

@@ -467,7 +467,8 @@ namespace Dorrimex.Services.Implementations
             if (runAsync)
             {
                 _percentRefreshCts = new CancellationTokenSource();
-                Task.Factory.StartNew(() => UpdatePercents(_percentRefreshCts.Token), _percentRefreshCts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+                var token = _percentRefreshCts.Token;
+                Task.Factory.StartNew(() => UpdatePercents(token), token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
                 return;
             }
 
@@ -746,9 +747,11 @@ namespace Dorrimex.Services.Implementations
             {
                 if (item == null) throw new ArgumentNullException(nameof(item));
 
+                // An item already gone, e.g. cascaded out with a folder removed before it, is not
+                // removed again.
                 var key = GetKey(item);
                 if (!_dictionary.ContainsKey(key))
-                    throw new ArgumentException("An item with the key hasn't been found.", nameof(item));
+                    return false;
 
                 var parentElement = item as DirectoryElement;
                 if (parentElement != null)

@@ -782,7 +782,9 @@ namespace Dorrimex.ViewModels.Content
         private void SelectCopiesByLocationInEach(FileElement originElement, bool includeSubfolders)
         {
             _isGroupSelection = true;
-            foreach (var @group in GetDuplicatesView())
+            // Groups being checked by content or obsolete are left as they are, as SelectCopies
+            // leaves them.
+            foreach (var @group in GetDuplicatesView().Where(dg => !dg.IsObsolete && dg.Status != OperationStatus.InProgress))
             {
                 int groupChecked = 0;
                 foreach (var fileElement in @group.Duplicates)
@@ -1014,8 +1016,6 @@ namespace Dorrimex.ViewModels.Content
                     }
                 }
 
-                dg.Duplicates.IsNotifying = true;
-                dg.Duplicates.Refresh();
                 dg.Accuracy               = DuplicateAccuracy.Precise;
                 dg.Size                   = dg.Duplicates.Sum(d => d.Size);
                 dg.IsObsolete             = dg.Duplicates.Count <= 1;
@@ -1033,6 +1033,10 @@ namespace Dorrimex.ViewModels.Content
             }
             finally
             {
+                // Notifications come back on every exit path too, so a cancelled or failed check
+                // does not leave them off.
+                dg.Duplicates.IsNotifying = true;
+                dg.Duplicates.Refresh();
                 // This runs on every exit path, so element locks are always released. With
                 // onlyElements true, the group status set just above is not overwritten.
                 dg.Status        = string.IsNullOrEmpty(error) ? OperationStatus.Ok : OperationStatus.Fail;

@@ -324,6 +324,11 @@ namespace Dorrimex.ViewModels.Content
 			await ActionExtensions.RunAsync(() => Collector.DeleteElements(elements, includeNested, needCheck, toRecycleBin, out deletedElements), TimeSpan.FromMilliseconds(800), () => { ReportProgress(); }).ConfigureAwait(true);
 			if (!deletedElements.Any())
 			{
+				// A dialog opened for a deletion that removed nothing is closed as well.
+				if (isLongOperationStarted)
+				{
+					OnUIThread(OnLongOperationCompleted);
+				}
 				IsDeletion = false;
 				return new List<ElementBase>(0);
 			}
