@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Caliburn.Micro;
 using Dorrimex.Core;
 using Dorrimex.Core.FileSystem;
+using Dorrimex.Core.FileSystem.Ntfs;
+using Dorrimex.Core.FileSystem.Ntfs.Internal;
 using Dorrimex.Core.FileTypes;
 using Dorrimex.Enums;
 using Dorrimex.Framework;
@@ -120,6 +124,24 @@ namespace Dorrimex.Tests
             var byContent = Assert.Single(collector.Duplicates);
             Assert.Equal(new[] { P("d1/same.txt"), P("d2/same.txt") },
                 byContent.Duplicates.Select(d => d.FullName.Substring(_root.Length + 1)).OrderBy(n => n));
+        }
+
+        /// <summary>
+        /// Reading a volume's MFT needs Windows; the records read are turned into entries by
+        /// the step called here.
+        /// </summary>
+        [Fact]
+        public void NtfsRecordsUnderAFolderWhoseParentIsOutOfTheMftAreLeftOut()
+        {
+            FileRecord? NewRecord(string name, uint parent, FileAttributes attributes) =>
+                new FileRecord { Names = new[] { new FileName(name, parent) }, Attributes = attributes, Size = 1 };
+            var records = new[] { NewRecord(".", 0, FileAttributes.Directory), NewRecord("lost", 9, FileAttributes.Directory),
+                NewRecord("inside.txt", 1, FileAttributes.Normal), NewRecord("kept.txt", 0, FileAttributes.Normal) };
+            var convert = typeof(NtfsDriver).GetMethod("ConvertToFileSystemEntries", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            var entries = (IReadOnlyList<FileSystemEntry>)convert.Invoke(new NtfsDriver(_logger), new object[] { _root, records, CancellationToken.None, Progress() });
+
+            Assert.Equal(new[] { _root, Path.Combine(_root, "kept.txt") }, entries.Select(e => e.FullName).OrderBy(n => n, StringComparer.Ordinal));
         }
 
         [Fact]

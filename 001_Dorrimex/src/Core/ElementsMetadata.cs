@@ -100,10 +100,21 @@ namespace Dorrimex.Core
                     Environment.GetFolderPath(Environment.SpecialFolder.MyVideos)
                 }, StringComparer.OrdinalIgnoreCase);
 
-            // An inaccessible profile path makes EnumerateDirectories throw here, outside the try
-            // in GetUserFolders.
-            foreach (var folder in this.GetUserFolders().SelectMany(Directory.EnumerateDirectories))
+            foreach (var folder in this.GetUserFolders().SelectMany(GetListableSubfolders))
                 this._specialFolders.Add(folder);
+
+            // A profile this user may not list, or one that no longer exists, adds no folders.
+            IEnumerable<string> GetListableSubfolders(string path)
+            {
+                try
+                {
+                    return Directory.GetDirectories(path);
+                }
+                catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
+                {
+                    return new string[0];
+                }
+            }
         }
 
         /// <summary>
@@ -254,26 +265,27 @@ namespace Dorrimex.Core
             {
                 // Each subkey of ProfileList is named by a SID; only account SIDs are kept, which
                 // drops the well-known service profiles.
-                var regKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
-                                                     RegistryView.Default)
-                                        .OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList");
-
-                if (regKey == null) return new List<string>();
-
-                foreach (var sid in regKey.GetSubKeyNames())
+                using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
+                                                             RegistryView.Default))
+                using (var regKey = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList"))
                 {
-                    var securityIdentifier = new SecurityIdentifier(sid);
-                    if (!securityIdentifier.IsAccountSid()) continue;
+                    if (regKey == null) return new List<string>();
 
-                    var currentUser = regKey.OpenSubKey(sid);
-                    if (currentUser != null)
+                    foreach (var sid in regKey.GetSubKeyNames())
                     {
-                        // The value may be absent, in which case null is added to the list.
-                        folders.Add((string)currentUser.GetValue("ProfileImagePath"));
-                    }
-                }
+                        var securityIdentifier = new SecurityIdentifier(sid);
+                        if (!securityIdentifier.IsAccountSid()) continue;
 
-                return folders;
+                        using (var currentUser = regKey.OpenSubKey(sid))
+                        {
+                            // A profile without a path value is skipped.
+                            if (currentUser?.GetValue("ProfileImagePath") is string path)
+                                folders.Add(path);
+                        }
+                    }
+
+                    return folders;
+                }
             }
             catch (Exception e)
             {
@@ -310,8 +322,12 @@ namespace Dorrimex.Core
             {
                 var fetched = WrapGetInfo(() => Shell.GetSFI(element.FullName, element.IsDir),
                                           $"Unable to get metadata for \"{element.FullName}\".");
+                // A failed query is not cached, and the element keeps its defaults.
+                if (fetched == null)
+                    return element;
+
                 // The fetched result overwrites the entry, so the empty key holds only the most
-                // recent per-file result. If fetched is null, the next lines throw.
+                // recent per-file result.
                 metadata = this._metadata.AddOrUpdate(ex, fetched, (k, old) => fetched);
             }
             else

@@ -83,18 +83,24 @@ namespace Dorrimex.Core.FileSystem
             driveId = string.Empty;
             try
             {
-                var logDiskSearcher = new ManagementObjectSearcher(
+                using (var logDiskSearcher = new ManagementObjectSearcher(
                     "ASSOCIATORS OF {Win32_LogicalDisk.DeviceID='" + EscapeWql(driveLetter) +
-                    "'} WHERE AssocClass = Win32_LogicalDiskToPartition");
-                foreach (ManagementObject logDisk in logDiskSearcher.Get())
+                    "'} WHERE AssocClass = Win32_LogicalDiskToPartition"))
+                using (var logDisks = logDiskSearcher.Get())
                 {
-                    var partitionSearcher = new ManagementObjectSearcher(
-                        "ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + EscapeWql(logDisk["DeviceID"]?.ToString()) +
-                        "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition");
-                    foreach (ManagementObject partition in partitionSearcher.Get())
+                    foreach (ManagementObject logDisk in logDisks)
                     {
-                        driveId = partition["DeviceID"].ToString();
-                        return true;
+                        using (var partitionSearcher = new ManagementObjectSearcher(
+                            "ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + EscapeWql(logDisk["DeviceID"]?.ToString()) +
+                            "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition"))
+                        using (var partitions = partitionSearcher.Get())
+                        {
+                            foreach (ManagementObject partition in partitions)
+                            {
+                                driveId = partition["DeviceID"].ToString();
+                                return true;
+                            }
+                        }
                     }
                 }
             }

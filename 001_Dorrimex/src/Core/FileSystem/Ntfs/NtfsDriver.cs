@@ -265,6 +265,11 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 					rootPath, records,
 					(int)recordName.ParentIndex, 0, ct,
 					getFsEntry, addFsEntry, fullNameBuilder);
+				//parent couldn't be resolved, so neither can this record
+				if (parent == null)
+				{
+					return null;
+				}
 			}
 			else
 			{
@@ -736,7 +741,7 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 			//rest bytes for parse
 			var bytesRest = offset + bytesPerRecord - header.AttributeOffset -
 			                AttributeHeaderSize;
-			var offsetAttribute = (uint)(offset + header.AttributeOffset);
+			var offsetAttribute = offset + header.AttributeOffset;
 			while (offsetAttribute <= bytesRest)
 			{
 				var attributeHeader = volumeBuffer.Read<AttributeHeader>(offsetAttribute);
@@ -872,7 +877,7 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 			return true;
 		}
 
-		private static T ReadResidentAttribute<T>(VolumeBuffer volumeBuffer, ref uint offset, bool checkSize, out int sizeOfType,
+		private static T ReadResidentAttribute<T>(VolumeBuffer volumeBuffer, ref ulong offset, bool checkSize, out int sizeOfType,
 			out ushort valueOffset)
 		{
 			var attribute = volumeBuffer.Read<ResidentAttribute>(offset);
@@ -885,7 +890,7 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 			return volumeBuffer.Read<T>(offset + attribute.ValueOffset);
 		}
 
-		private static byte[] ReadResidentAttribute(VolumeBuffer volumeBuffer, ref uint offset)
+		private static byte[] ReadResidentAttribute(VolumeBuffer volumeBuffer, ref ulong offset)
 		{
 			var attribute = volumeBuffer.Read<ResidentAttribute>(offset);
 			var result = new byte[attribute.ValueLength];
@@ -893,7 +898,7 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 			return result;
 		}
 
-		private static byte[] ReadAnyAttribute(VolumeBuffer volumeBuffer, ref uint offset, ref AttributeHeader attributeHeader, out Fragment[] fragments)
+		private static byte[] ReadAnyAttribute(VolumeBuffer volumeBuffer, ref ulong offset, ref AttributeHeader attributeHeader, out Fragment[] fragments)
 		{
 			//resident?
 			if (attributeHeader.Nonresident == 0)
@@ -906,7 +911,7 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 			return new byte[0];
 		}
 
-		private static ulong GetSize(VolumeBuffer volumeBuffer, ref AttributeHeader attributeHeader, ref uint offset)
+		private static ulong GetSize(VolumeBuffer volumeBuffer, ref AttributeHeader attributeHeader, ref ulong offset)
 		{
 			var result = attributeHeader.Nonresident != 0
 				? volumeBuffer.Read<NonResidentAttribute>(offset).DataSize
@@ -914,7 +919,7 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 			return result;
 		}
 
-		private static List<Fragment> GetFragments(VolumeBuffer volumeBuffer, ref AttributeHeader attributeHeader, ref uint offset)
+		private static List<Fragment> GetFragments(VolumeBuffer volumeBuffer, ref AttributeHeader attributeHeader, ref ulong offset)
 		{
 			var attribute = volumeBuffer.Read<NonResidentAttribute>(offset);
 
