@@ -118,6 +118,8 @@ namespace Dorrimex.Controls
 		/// </summary>
 		private static void OnDiskChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
+			// The previous disk's refreshes no longer reach this control.
+			if (d is DiskControl control && e.OldValue is DiskElement oldDisk) oldDisk.Refreshed -= control.OnDiskRefreshed;
 			if (!((d is DiskControl dc) && e.NewValue is DiskElement disk)) return;
 
 			dc.DiskName = disk.Name;
@@ -127,8 +129,10 @@ namespace Dorrimex.Controls
 
 			// Subscribes to the newly assigned disk. It reads from sender, so the figures come
 			// from the disk that refreshed.
-			disk.Refreshed += (sender, args) => UpdateIndicators(dc, (DiskElement)sender);
+			disk.Refreshed += dc.OnDiskRefreshed;
 		}
+
+		private void OnDiskRefreshed(object sender, EventArgs args) => UpdateIndicators(this, (DiskElement)sender);
 
 		private static void UpdateIndicators(DiskControl dc, DiskElement de)
 		{
@@ -139,8 +143,8 @@ namespace Dorrimex.Controls
 			dc.UsedSpaceString = (de.TotalSpace - de.FreeSpace).ToFileSize(2);
 
 			// Converting to double before dividing keeps the fraction, so 375 of 500 gives 75. A
-			// TotalSpace of zero gives a quotient that is not finite.
-			var percent = (double)(de.TotalSpace - de.FreeSpace) / de.TotalSpace * 100;
+			// TotalSpace of zero counts as nothing used.
+			var percent = de.TotalSpace == 0 ? 0 : (double)(de.TotalSpace - de.FreeSpace) / de.TotalSpace * 100;
 			// Math.Round uses banker's rounding by default, so 62.5 becomes 62 and 63.5 becomes
 			// 64.
 			dc.UsedSpacePercent = (int)Math.Round(percent);

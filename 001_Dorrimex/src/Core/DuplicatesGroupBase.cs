@@ -57,14 +57,12 @@ namespace Dorrimex.Core
         }
 
         /// <summary>
-        /// A new value is returned on every read, so this cannot identify a group between two
-        /// reads.
+        /// Made once with the group, so every read gives the same value.
         /// </summary>
         public Guid Id
         {
-            get
-                { return Guid.NewGuid(); }
-        }
+            get;
+        } = Guid.NewGuid();
 
         public DuplicateAccuracy Accuracy
         {
