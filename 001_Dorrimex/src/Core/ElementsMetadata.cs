@@ -265,27 +265,26 @@ namespace Dorrimex.Core
             {
                 // Each subkey of ProfileList is named by a SID; only account SIDs are kept, which
                 // drops the well-known service profiles.
-                using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
-                                                             RegistryView.Default))
-                using (var regKey = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList"))
+                using var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
+                                                            RegistryView.Default);
+                using var regKey = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList");
+
+                if (regKey == null) return new List<string>();
+
+                foreach (var sid in regKey.GetSubKeyNames())
                 {
-                    if (regKey == null) return new List<string>();
+                    var securityIdentifier = new SecurityIdentifier(sid);
+                    if (!securityIdentifier.IsAccountSid()) continue;
 
-                    foreach (var sid in regKey.GetSubKeyNames())
+                    using var currentUser = regKey.OpenSubKey(sid);
+                    // A profile without a path value is skipped.
+                    if (currentUser?.GetValue("ProfileImagePath") is string path)
                     {
-                        var securityIdentifier = new SecurityIdentifier(sid);
-                        if (!securityIdentifier.IsAccountSid()) continue;
-
-                        using (var currentUser = regKey.OpenSubKey(sid))
-                        {
-                            // A profile without a path value is skipped.
-                            if (currentUser?.GetValue("ProfileImagePath") is string path)
-                                folders.Add(path);
-                        }
+                        folders.Add(path);
                     }
-
-                    return folders;
                 }
+
+                return folders;
             }
             catch (Exception e)
             {

@@ -149,16 +149,14 @@ namespace Dorrimex.Core
       Guid result;
       if (!Guid.TryParse(input, out result))
         throw new Exception("Unrecognized \"" + input + "\" volume GUID format.");
-      using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default))
-      using (RegistryKey subKey = baseKey.OpenSubKey(string.Format("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\BitBucket\\Volume\\{{{0}}}", (object) result)))
-      {
-        if (subKey == null)
-          throw new Exception("Can't find " + this.DriveLetter + " volume bin registry key.");
-        long num = Convert.ToInt64(subKey.GetValue("MaxCapacity"));
-        object obj = subKey.GetValue("NukeOnDelete");
-        this._allocatedSize = num * 1024L * 1024L;
-        this._disabled = new bool?((int) obj == 1);
-      }
+      using RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
+      using RegistryKey subKey = baseKey.OpenSubKey(string.Format("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\BitBucket\\Volume\\{{{0}}}", (object) result));
+      if (subKey == null)
+        throw new Exception("Can't find " + this.DriveLetter + " volume bin registry key.");
+      long num = Convert.ToInt64(subKey.GetValue("MaxCapacity"));
+      object obj = subKey.GetValue("NukeOnDelete");
+      this._allocatedSize = num * 1024L * 1024L;
+      this._disabled = new bool?((int) obj == 1);
     }
   }
 }

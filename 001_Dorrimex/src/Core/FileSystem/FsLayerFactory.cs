@@ -83,24 +83,20 @@ namespace Dorrimex.Core.FileSystem
             driveId = string.Empty;
             try
             {
-                using (var logDiskSearcher = new ManagementObjectSearcher(
+                using var logDiskSearcher = new ManagementObjectSearcher(
                     "ASSOCIATORS OF {Win32_LogicalDisk.DeviceID='" + EscapeWql(driveLetter) +
-                    "'} WHERE AssocClass = Win32_LogicalDiskToPartition"))
-                using (var logDisks = logDiskSearcher.Get())
+                    "'} WHERE AssocClass = Win32_LogicalDiskToPartition");
+                using var logDisks = logDiskSearcher.Get();
+                foreach (ManagementObject logDisk in logDisks)
                 {
-                    foreach (ManagementObject logDisk in logDisks)
+                    using var partitionSearcher = new ManagementObjectSearcher(
+                        "ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + EscapeWql(logDisk["DeviceID"]?.ToString()) +
+                        "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition");
+                    using var partitions = partitionSearcher.Get();
+                    foreach (ManagementObject partition in partitions)
                     {
-                        using (var partitionSearcher = new ManagementObjectSearcher(
-                            "ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + EscapeWql(logDisk["DeviceID"]?.ToString()) +
-                            "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition"))
-                        using (var partitions = partitionSearcher.Get())
-                        {
-                            foreach (ManagementObject partition in partitions)
-                            {
-                                driveId = partition["DeviceID"].ToString();
-                                return true;
-                            }
-                        }
+                        driveId = partition["DeviceID"].ToString();
+                        return true;
                     }
                 }
             }
