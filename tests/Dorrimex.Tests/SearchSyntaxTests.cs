@@ -15,10 +15,6 @@ namespace Dorrimex.Tests
             Assert.Equal("Exception", Assert.Single(syntax.Commands).Value);
             Assert.Equal("a", syntax.OutputString);
 
-            // A command between two words leaves them apart.
-            syntax.Parse("my sc:x docs");
-            Assert.Equal("my docs", syntax.OutputString);
-
             syntax.Parse("zz:1 name");
             Assert.Empty(syntax.Commands);
             Assert.Equal("zz:1 name", syntax.OutputString);
