@@ -6,11 +6,11 @@ namespace Dorrimex.Core
     {
       if (progress == null)
         return;
-      int num1 = current * 100 / total;
-      int num2 = (current - 1) * 100 / total;
-      if (num1 <= num2)
+      int percent = current * 100 / total;
+      int previousPercent = (current - 1) * 100 / total;
+      if (percent <= previousPercent)
         return;
-      progress.ReportPercent(num1);
+      progress.ReportPercent(percent);
     }
   }
 }
