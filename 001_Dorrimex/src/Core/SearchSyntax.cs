@@ -25,7 +25,7 @@ namespace Dorrimex.Core
         return false;
       foreach (SearchSyntaxCommand supportedCommand in this._supportedCommands)
       {
-        if (command.StartsWith(string.Format("{0}:", (object) supportedCommand.Name), StringComparison.OrdinalIgnoreCase))
+        if (command.StartsWith(string.Format("{0}:", supportedCommand.Name), StringComparison.OrdinalIgnoreCase))
           return true;
       }
       return false;
@@ -37,13 +37,13 @@ namespace Dorrimex.Core
       this.OutputString = inputString;
       if (string.IsNullOrEmpty(inputString) || this._supportedCommands.Count == 0)
         return;
-      foreach (string str in inputString.Split(new char[0], StringSplitOptions.RemoveEmptyEntries))
+      foreach (string word in inputString.Split(new char[0], StringSplitOptions.RemoveEmptyEntries))
       {
-        string[] strArray = str.Split(new char[1]{ SearchSyntax.CommandDelimiter }, StringSplitOptions.RemoveEmptyEntries);
-        if (strArray.Length == 2)
+        string[] parts = word.Split(new char[1]{ SearchSyntax.CommandDelimiter }, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 2)
         {
-          string cmd = strArray[0];
-          string data = strArray[1];
+          string cmd = parts[0];
+          string data = parts[1];
           SearchSyntaxCommand syntaxCommand = this._supportedCommands.FirstOrDefault<SearchSyntaxCommand>((Func<SearchSyntaxCommand, bool>) (x => string.Equals(cmd, x.Name, StringComparison.OrdinalIgnoreCase)));
           if (syntaxCommand != null)
           {
@@ -52,7 +52,7 @@ namespace Dorrimex.Core
               syntaxCommand.Value = data;
               this.Commands.Add(syntaxCommand);
             }
-            this.OutputString = SearchSyntax.RemoveBlockOccurrencesFromString(this.OutputString, str);
+            this.OutputString = SearchSyntax.RemoveBlockOccurrencesFromString(this.OutputString, word);
           }
         }
       }
@@ -60,28 +60,28 @@ namespace Dorrimex.Core
 
     private static string RemoveBlockOccurrencesFromString(string outputString, string block)
     {
-      int num1 = outputString.IndexOf(block, StringComparison.Ordinal);
-      int num2 = num1;
-      int startIndex = num1 + block.Length;
-      for (int index = num1 - 1; index >= 0; --index)
+      int blockStart = outputString.IndexOf(block, StringComparison.Ordinal);
+      int removeStart = blockStart;
+      int removeEnd = blockStart + block.Length;
+      for (int index = blockStart - 1; index >= 0; --index)
       {
         if (!char.IsWhiteSpace(outputString[index]))
         {
-          num2 = index + 1;
+          removeStart = index + 1;
           break;
         }
       }
-      for (int index = num1 + block.Length; index < outputString.Length; ++index)
+      for (int index = blockStart + block.Length; index < outputString.Length; ++index)
       {
         if (!char.IsWhiteSpace(outputString[index]))
         {
-          startIndex = index;
+          removeEnd = index;
           break;
         }
       }
       // A block between two words leaves one space, so "my sc:x docs" gives "my docs".
-      string separator = num2 > 0 && startIndex < outputString.Length && !char.IsWhiteSpace(outputString[startIndex]) ? " " : string.Empty;
-      return outputString.Remove(num2, startIndex - num2).Insert(num2, separator);
+      string separator = removeStart > 0 && removeEnd < outputString.Length && !char.IsWhiteSpace(outputString[removeEnd]) ? " " : string.Empty;
+      return outputString.Remove(removeStart, removeEnd - removeStart).Insert(removeStart, separator);
     }
   }
 }
