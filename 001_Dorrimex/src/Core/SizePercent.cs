@@ -89,9 +89,7 @@ namespace Dorrimex.Core
     {
       if (!dirSize.HasValue)
         return 100M;
-      long? nullable = dirSize;
-      long num = 0;
-      if ((nullable.GetValueOrDefault() <= num ? 0 : (nullable.HasValue ? 1 : 0)) != 0)
+      if (dirSize > 0L)
         return Math.Round((decimal) currentSize / (decimal) dirSize.Value * 100M, 2);
       return 0.0M;
     }
