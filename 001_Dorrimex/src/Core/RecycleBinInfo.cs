@@ -89,7 +89,7 @@ namespace Dorrimex.Core
     public RecycleBinInfo(string driveLetter)
     {
       this.DriveLetter = driveLetter;
-      this.UserSid = (string) null;
+      this.UserSid = null;
     }
 
     public void Refresh()
@@ -100,11 +100,11 @@ namespace Dorrimex.Core
 
     public void Empty(bool noConfirmation = false)
     {
-      uint flags1 = 4;
+      uint flags = NativeMethods.SHERB_NOSOUND;
       if (noConfirmation)
-        flags1 |= 1U;
-      int num = NativeMethods.SHEmptyRecycleBin(IntPtr.Zero, this.DriveLetter, flags1);
-      if (num != 0 && num != -2147418113)
+        flags |= NativeMethods.SHERB_NOCONFIRMATION;
+      int result = NativeMethods.SHEmptyRecycleBin(IntPtr.Zero, this.DriveLetter, flags);
+      if (result != 0 && result != NativeMethods.E_UNEXPECTED_INT)
         throw new Win32Exception(Marshal.GetLastWin32Error());
     }
 
@@ -144,19 +144,19 @@ namespace Dorrimex.Core
       StringBuilder lpszVolumeName = new StringBuilder(100);
       if (!NativeMethods.GetVolumeNameForVolumeMountPoint(this.DriveLetter, lpszVolumeName, 100U))
         Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
-      string str = lpszVolumeName.ToString();
-      string input = str.Substring(str.IndexOf('{') + 1, str.IndexOf('}') - str.IndexOf('{') - 1);
+      string volumeName = lpszVolumeName.ToString();
+      string input = volumeName.Substring(volumeName.IndexOf('{') + 1, volumeName.IndexOf('}') - volumeName.IndexOf('{') - 1);
       Guid result;
       if (!Guid.TryParse(input, out result))
         throw new Exception("Unrecognized \"" + input + "\" volume GUID format.");
       using RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
-      using RegistryKey subKey = baseKey.OpenSubKey(string.Format("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\BitBucket\\Volume\\{{{0}}}", (object) result));
+      using RegistryKey subKey = baseKey.OpenSubKey(string.Format("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\BitBucket\\Volume\\{{{0}}}", result));
       if (subKey == null)
         throw new Exception("Can't find " + this.DriveLetter + " volume bin registry key.");
-      long num = Convert.ToInt64(subKey.GetValue("MaxCapacity"));
-      object obj = subKey.GetValue("NukeOnDelete");
-      this._allocatedSize = num * 1024L * 1024L;
-      this._disabled = new bool?((int) obj == 1);
+      long maxCapacity = Convert.ToInt64(subKey.GetValue("MaxCapacity"));
+      object nukeOnDelete = subKey.GetValue("NukeOnDelete");
+      this._allocatedSize = maxCapacity * 1024L * 1024L;
+      this._disabled = (int) nukeOnDelete == 1;
     }
   }
 }
