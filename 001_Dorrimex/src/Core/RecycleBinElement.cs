@@ -76,8 +76,7 @@ namespace Dorrimex.Core
       }
       set
       {
-        long usedSpaceOffset = this._usedSpaceOffset;
-        if (value == usedSpaceOffset)
+        if (value == this._usedSpaceOffset)
           return;
         this._usedSpaceOffset = value;
         this.BinsSummary.Apply<RecycleBinElement.RecycleBinSummaryElement>((Action<RecycleBinElement.RecycleBinSummaryElement>) (bs => bs.UsedSpaceOffset = this._usedSpaceOffset));
@@ -131,7 +130,7 @@ namespace Dorrimex.Core
       {
         get
         {
-          return string.Format(Dorrimex.Properties.Resources.RecycleBin_PercentOfUsed, (object) Dorrimex.Framework.FileSystemExtensions.GetSizePercent(this._rbi.UsedSize + this.UsedSpaceOffset, this._rbi.AllocatedSize, 0), (object) Dorrimex.Framework.FileSystemExtensions.ToFileSize(this._rbi.AllocatedSize, 2));
+          return string.Format(Dorrimex.Properties.Resources.RecycleBin_PercentOfUsed, Dorrimex.Framework.FileSystemExtensions.GetSizePercent(this._rbi.UsedSize + this.UsedSpaceOffset, this._rbi.AllocatedSize, 0), Dorrimex.Framework.FileSystemExtensions.ToFileSize(this._rbi.AllocatedSize, 2));
         }
       }
 
@@ -139,7 +138,7 @@ namespace Dorrimex.Core
       {
         get
         {
-          return string.Format(Dorrimex.Properties.Resources.RecycleBin_Items, (object) this._rbi.ItemsNumber);
+          return string.Format(Dorrimex.Properties.Resources.RecycleBin_Items, this._rbi.ItemsNumber);
         }
       }
 
