@@ -26,7 +26,7 @@ namespace Dorrimex.Core
       }
       set
       {
-        if ((object) value == (object) this._duplicateGroup)
+        if (value == this._duplicateGroup)
           return;
         this._duplicateGroup = value;
         this.NotifyOfPropertyChange(nameof (DuplicateGroup));
