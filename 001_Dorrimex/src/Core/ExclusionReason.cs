@@ -37,7 +37,7 @@ namespace Dorrimex.Core
         case SkipCode.AccessDenied:
           return ExclusionReason.Error;
         default:
-          throw new ArgumentOutOfRangeException(nameof (skipCode), (object) skipCode, (string) null);
+          throw new ArgumentOutOfRangeException(nameof (skipCode), skipCode, null);
       }
     }
   }
