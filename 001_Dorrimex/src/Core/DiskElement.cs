@@ -97,19 +97,19 @@ namespace Dorrimex.Core
     {
       shellFi = null;
       // "C:\" becomes "C:" for the bracketed part of the name.
-      var str = driveInfo.Name.TrimEnd('\\');
+      var driveLetter = driveInfo.Name.TrimEnd('\\');
 
       try
       {
         shellFi = Shell.GetSFI(driveInfo.RootDirectory.Name, true);
         // Falls back to the shell type text when the volume has no label.
-        return (!string.IsNullOrEmpty(driveInfo.VolumeLabel) ? driveInfo.VolumeLabel : shellFi.Type) + " (" + str + ")";
+        return (!string.IsNullOrEmpty(driveInfo.VolumeLabel) ? driveInfo.VolumeLabel : shellFi.Type) + " (" + driveLetter + ")";
       }
       catch
       {
         // Any failure reading the label or shell info degrades to the bare drive letter instead of
         // throwing.
-        return str;
+        return driveLetter;
       }
     }
 
