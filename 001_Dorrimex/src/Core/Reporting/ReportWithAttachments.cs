@@ -26,7 +26,7 @@ namespace Dorrimex.Core.Reporting
         /// </summary>
         public void AddFeedbackReportBodyAsAttachment()
         {
-            var reportBody = new TextReportAttachment(_logger, string.Empty, "Report.txt", Report.GetReportText());
+            var reportBody = new TextReportAttachment(_logger, string.Empty, Global.ReportBodyAttachmentFileName, Report.GetReportText());
             AddAttachment(reportBody, true);
         }
 
