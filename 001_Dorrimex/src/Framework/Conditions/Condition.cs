@@ -35,9 +35,9 @@ namespace Dorrimex.Framework.Conditions
         {
             if (obj == null) return false;
             if (ReferenceEquals(this, obj)) return true;
-            // The exact runtime-type check keeps the casts below from failing.
+            // The exact runtime-type check keeps the cast below from failing.
             if (obj.GetType() != GetType()) return false;
-            return Equals((ICondition)(Condition<T>)obj);
+            return Equals((Condition<T>)obj);
         }
 
         public override int GetHashCode()
