@@ -18,7 +18,7 @@ namespace Dorrimex.Framework.Utils
 
         public object Data
         {
-            get { return (object)this.GetValue(DataProperty); }
+            get { return this.GetValue(DataProperty); }
             set { this.SetValue(DataProperty, value); }
         }
     }
