@@ -56,9 +56,9 @@ namespace Dorrimex.Framework
 
                     // Cancellation during the search returns null, or whatever was found, instead
                     // of throwing.
-                    var gameDataFile = FindFile(location, TargetFileName, ct);
-                    if (gameDataFile != null)
-                        return gameDataFile;
+                    var foundFile = FindFile(location, TargetFileName, ct);
+                    if (foundFile != null)
+                        return foundFile;
                 }
 
                 return null;
@@ -106,11 +106,11 @@ namespace Dorrimex.Framework
                 {
                     // The files in this folder are checked before any subfolder. Recursion depth
                     // follows the depth of the folder tree.
-                    var gdFile = FindFile(newPath, fileName, ct);
+                    var foundFile = FindFile(newPath, fileName, ct);
                     if (ct.IsCancellationRequested)
                         break;
-                    if (gdFile != null)
-                        return gdFile;
+                    if (foundFile != null)
+                        return foundFile;
                 }
 
             return null;

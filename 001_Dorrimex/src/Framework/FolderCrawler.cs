@@ -56,9 +56,9 @@ namespace Dorrimex.Framework
 
                     // Cancellation during the search gives null, or a partial match, instead of an
                     // exception.
-                    var gameDataFolder = FindFolder(location, TargetFolderName, ct);
-                    if (gameDataFolder != null)
-                        return gameDataFolder;
+                    var foundFolder = FindFolder(location, TargetFolderName, ct);
+                    if (foundFolder != null)
+                        return foundFolder;
                 }
 
                 return null;
@@ -105,11 +105,11 @@ namespace Dorrimex.Framework
                 foreach (var newPath in paths)
                 {
                     // Direct children are matched before the search goes deeper.
-                    var gdFile = FindFolder(newPath, folderName, ct);
+                    var foundFolder = FindFolder(newPath, folderName, ct);
                     if (ct.IsCancellationRequested)
                         break;
-                    if (gdFile != null)
-                        return gdFile;
+                    if (foundFolder != null)
+                        return foundFolder;
                 }
 
             return null;
