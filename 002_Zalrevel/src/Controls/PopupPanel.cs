@@ -249,11 +249,11 @@ namespace Zalrevel.Controls {
                     // Reached only for a FlowDirection value outside the two defined members.
                     throw new ArgumentOutOfRangeException();
             }
-            var ttt = new CustomPopupPlacement(
+            var placement = new CustomPopupPlacement(
                 new Point(horizontalOffset, verticalOffset),
                 PopupPrimaryAxis.Horizontal);
 
-            return new[] {ttt};
+            return new[] {placement};
         }
 
         private void closeButton_Click(object sender, RoutedEventArgs e) {
