@@ -54,8 +54,8 @@ namespace Dorrimex
             var log = new LoggerConfiguration().MinimumLevel.ControlledBy(levelSwitch).WriteTo
                 .File($@"{Global.AppDataFolderPath}\Logs\log.txt", LogEventLevel.Verbose,
                     "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",
-                    null, 1073741824, null, false, true, null, RollingInterval.Day, false,
-                    31, null, null).CreateLogger();
+                    fileSizeLimitBytes: 1073741824, shared: true, rollingInterval: RollingInterval.Day,
+                    retainedFileCountLimit: 31).CreateLogger();
 
             _logger = new SerilogAdapter(log);
             _loggerConfigurator = new SerilogConfigurator(levelSwitch);
