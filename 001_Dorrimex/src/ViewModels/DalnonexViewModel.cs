@@ -260,9 +260,9 @@ namespace Dorrimex.ViewModels
             var mainWnd = GetView() as Window;
             if (mainWnd == null) return;
             // The test window is half the width and half the height of the main window.
-            var d1 = mainWnd.ActualWidth / 2;
-            var d2 = mainWnd.ActualHeight / 2;
-            var wnd = new Window { Topmost = true, Width = d1, Height = d2, ShowInTaskbar = false, Content = new NotificationArea() };
+            var width = mainWnd.ActualWidth / 2;
+            var height = mainWnd.ActualHeight / 2;
+            var wnd = new Window { Topmost = true, Width = width, Height = height, ShowInTaskbar = false, Content = new NotificationArea() };
             wnd.Show();
         }
 
