@@ -157,8 +157,8 @@ namespace Dorrimex.ViewModels.Content
 		{
 			// When invoked as an action, Shift selects permanent deletion, the same as
 			// Shift+Delete. This is why the flag is negated.
-			var recycle = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
-			await DeleteElements(ListBox.SelectedItems, !recycle).ConfigureAwait(true);
+			var permanently = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
+			await DeleteElements(ListBox.SelectedItems, !permanently).ConfigureAwait(true);
 		}
 
 		public void ExploreElement(ElementBase element, bool? open)
