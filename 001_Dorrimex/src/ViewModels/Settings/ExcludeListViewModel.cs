@@ -234,8 +234,7 @@ namespace Dorrimex.ViewModels.Settings
             bool? dialogResult = _windowManager.ShowDialog(dialogViewModel);
             // ShowDialog returns bool?, so a closed dialog (null) and Cancel (false) both skip the
             // reset.
-            const bool user = true;
-            if (dialogResult == user)
+            if (dialogResult == true)
             {
                 _fileTypeManager.ResetExclusionsToDefaults();
             }

@@ -252,8 +252,7 @@ namespace Dorrimex.ViewModels.Settings
             };
 
             var dialogResult = _windowManager.ShowDialog(dialogViewModel);
-            const bool user = true;
-            if (dialogResult == user)
+            if (dialogResult == true)
             {
                 // The check box state decides whether custom groups survive the reset; it starts
                 // checked.
@@ -301,8 +300,7 @@ namespace Dorrimex.ViewModels.Settings
             };
 
             bool? dialogResult = _windowManager.ShowDialog(vm);
-            const bool user = true;
-            if (dialogResult != user) return;
+            if (dialogResult != true) return;
 
             action(vm);
         }

@@ -124,10 +124,9 @@ namespace Dorrimex.ViewModels.Settings
             };
 
             bool? dialogResult = _windowManager.ShowDialog(dialogViewModel);
-            const bool user = true;
             // Only an explicit submit counts as yes; null from a closed dialog is treated like
             // Cancel.
-            return dialogResult == user;
+            return dialogResult == true;
         }
 
         private readonly ISettingsService _settings;
