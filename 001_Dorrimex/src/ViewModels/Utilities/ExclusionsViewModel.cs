@@ -49,7 +49,7 @@ namespace Dorrimex.ViewModels.Utilities
             // setup exclusions
             ExclusionReasons = new BindableCollection<CheckableExclusionReason>();
             SearchSyntaxCommands = new BindableCollection<string>(Enum.GetNames(typeof(SkipCode))
-                .Select(x => $"{scSyntaxCommand.Name}{':'}{x.ToLower()}"));
+                .Select(x => $"{scSyntaxCommand.Name}{SearchSyntax.CommandDelimiter}{x.ToLower()}"));
 
             // setup collection view
             CollectionView = new ListCollectionViewEx(new BindableCollection<ExclusionItem>())
