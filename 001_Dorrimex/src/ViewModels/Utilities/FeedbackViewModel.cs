@@ -9,6 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using Dorrimex.Core;
 using Dorrimex.Core.Notifications;
 using Dorrimex.Core.Reporting;
 using Dorrimex.Enums;
@@ -496,7 +497,7 @@ namespace Dorrimex.ViewModels.Utilities
                       {
                           Filter = Resources.ZipArchives + "|*.zip",
                           DefaultExt = ".zip",
-                          FileName = $"{DateTime.Now:yyyy-MM-dd_HH-mm-ss}-{"Dorrimex"}-Report"
+                          FileName = $"{DateTime.Now:yyyy-MM-dd_HH-mm-ss}-{Global.AppName}-Report"
                       };
 
             var result = dlg.ShowDialog();
