@@ -42,7 +42,7 @@ namespace Dorrimex.ViewModels.Utilities
         public string LicenseDataPacket => JsonConvert.SerializeObject(new
         {
             // numeric
-            ProductId = (byte)2,
+            ProductId = Global.AppId,
             MachineId = Global.MachineId,
             ProductKey = "XXXXX-XXXXX-XXXXX-XXXXX-XXXXX"
         }, Formatting.Indented);
