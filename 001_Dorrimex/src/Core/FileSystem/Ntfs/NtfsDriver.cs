@@ -924,8 +924,8 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 			var attribute = volumeBuffer.Read<NonResidentAttribute>(offset);
 
 			var vcnFragments = new List<Fragment>(50);
-			long totalClusters = 0;
-			long totalRelVcn = 0;
+			long lcn = 0;
+			long nextVcn = 0;
 
 			var runIndexOffset = (uint)volumeBuffer.GetPositionInBuffer(offset + attribute.RunArrayOffset, 0);
 			var runArrayLength = attributeHeader.Length > attribute.RunArrayOffset
@@ -936,38 +936,38 @@ namespace Dorrimex.Core.FileSystem.Ntfs
 			{
 				var saveClusterLength = volumeBuffer.Value[runIndexOffset];
 				//Upper 4 bits: Offset field size
-				var clusterLengthByteCount = (byte) (saveClusterLength >> 4);
+				var offsetFieldSize = (byte) (saveClusterLength >> 4);
 
 				//Lower 4 bits: Length field size
-				var relativeVcnCount = (byte) (saveClusterLength & 0xF);
+				var lengthFieldSize = (byte) (saveClusterLength & 0xF);
 
 				//Zero byte is end of the run array.
-				if (relativeVcnCount == 0)
+				if (lengthFieldSize == 0)
 				{
 					break;
 				}
 
 				//field sizes above 8 bytes or a run beyond the run array are invalid
-				if (relativeVcnCount > 8 || clusterLengthByteCount > 8 ||
-				    (long)runIndexOffset + 1 + relativeVcnCount + clusterLengthByteCount > maxIndexOffset)
+				if (lengthFieldSize > 8 || offsetFieldSize > 8 ||
+				    (long)runIndexOffset + 1 + lengthFieldSize + offsetFieldSize > maxIndexOffset)
 				{
 					break;
 				}
 
 				//The actual number of VCN clusters over which the data is sparsely allocated
 				//The actual on-disk length can only be determined by rendering the run   
-				var clusterLength = ToInt64(volumeBuffer.Value, runIndexOffset + 1, relativeVcnCount, false);
+				var clusterLength = ToInt64(volumeBuffer.Value, runIndexOffset + 1, lengthFieldSize, false);
 
 				//The offset (in clusters) of this run from the start of the file, or from the start of the VCN that this MFT record starts holds
-				var relativeVcn =
-					ToInt64(volumeBuffer.Value, runIndexOffset + (uint) (relativeVcnCount + 1), clusterLengthByteCount, true);
+				var clusterOffset =
+					ToInt64(volumeBuffer.Value, runIndexOffset + (uint) (lengthFieldSize + 1), offsetFieldSize, true);
 
-				totalClusters += relativeVcn;
-				totalRelVcn += clusterLength;
+				lcn += clusterOffset;
+				nextVcn += clusterLength;
 
-				vcnFragments.Add(new Fragment((ulong)totalClusters, (ulong)totalRelVcn));
+				vcnFragments.Add(new Fragment((ulong)lcn, (ulong)nextVcn));
 
-				runIndexOffset += 1u + relativeVcnCount + clusterLengthByteCount;
+				runIndexOffset += 1u + lengthFieldSize + offsetFieldSize;
 			}
 			return vcnFragments;
 		}
