@@ -90,20 +90,20 @@ namespace Dorrimex
             _container.Register<IShell, MainViewModel>();
             _container.RegisterSingleton<IDownloader, Framework.Downloader>();
 
-            var configService =
+            var configStore =
                 Lifestyle.Singleton.CreateRegistration(() => new PersistentService(_logger, Global.ConfigFilePath),
                     _container);
-            var filterService =
+            var filtersStore =
                 Lifestyle.Singleton.CreateRegistration(() => new PersistentService(_logger, Global.FiltersFilePath),
                     _container);
 
             // Two singleton stores on different files. Only FilterService gets the filters file;
             // every other consumer gets the config file, including a direct resolve with no
             // consumer. The predicates are exact complements, so exactly one matches each request.
-            _container.RegisterConditional(typeof(IPersistentService), configService,
+            _container.RegisterConditional(typeof(IPersistentService), configStore,
                 context => context.Consumer == null ||
                            context.Consumer.ImplementationType != typeof(FilterService));
-            _container.RegisterConditional(typeof(IPersistentService), filterService,
+            _container.RegisterConditional(typeof(IPersistentService), filtersStore,
                 context => context.Consumer != null &&
                            context.Consumer.ImplementationType == typeof(FilterService));
 
