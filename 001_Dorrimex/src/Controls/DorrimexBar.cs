@@ -39,7 +39,7 @@ namespace Dorrimex.Controls
 		public override void OnApplyTemplate()
 		{
 			base.OnApplyTemplate();
-			var itm = GetTemplateChild("PART_BottomLineItems") as DependencyObject;
+			var itm = GetTemplateChild("PART_BottomLineItems");
 			if (!(itm is ItemsControl bottomLineItemsControl)) return;
 			BottomLineItems.ForEach(x => bottomLineItemsControl.Items.Add(x));
 		}

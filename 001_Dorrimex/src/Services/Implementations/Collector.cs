@@ -611,7 +611,7 @@ namespace Dorrimex.Services.Implementations
 
         private static byte[] ComputeMd5Hash(string fullname, CancellationToken ct, IByteProgress progress)
         {
-            var blockSize = 4 * 1024 * 1024;
+            var blockSize = ByteProgress.DefaultBlockSize;
             if (progress != null)
                 blockSize = progress.BlockSize;
 

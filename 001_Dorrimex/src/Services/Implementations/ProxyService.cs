@@ -28,7 +28,7 @@ namespace Dorrimex.Services.Implementations
             {
                 // The stored password is kept protected and is only unprotected here, when the
                 // proxy is applied.
-                if (!this.SetProxy(settings.ProxyType, settings.ProxyServer, Convert.ToInt32(settings.ProxyPort), settings.ProxyUseAuth, settings.ProxyUser, DataProtection.UnprotectString(settings.ProxyPassword)))
+                if (!this.SetProxy(settings.ProxyType, settings.ProxyServer, settings.ProxyPort, settings.ProxyUseAuth, settings.ProxyUser, DataProtection.UnprotectString(settings.ProxyPassword)))
                 {
                     // Falls back to Auto when the proxy cannot be applied; DeferChanging wraps
                     // this change to the type setting.
