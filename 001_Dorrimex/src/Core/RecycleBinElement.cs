@@ -38,7 +38,7 @@ namespace Dorrimex.Core
     {
       get
       {
-        return this._bins.Values.Sum<RecycleBinInfo>((Func<RecycleBinInfo, long>) (b => b.UsedSize)) + this.UsedSpaceOffset;
+        return this._bins.Values.Sum(b => b.UsedSize) + this.UsedSpaceOffset;
       }
     }
 
@@ -46,7 +46,7 @@ namespace Dorrimex.Core
     {
       get
       {
-        return this._bins.Values.Sum<RecycleBinInfo>((Func<RecycleBinInfo, long>) (b => b.ItemsNumber));
+        return this._bins.Values.Sum(b => b.ItemsNumber);
       }
     }
 
@@ -54,7 +54,7 @@ namespace Dorrimex.Core
     {
       get
       {
-        return this._bins.Values.Sum<RecycleBinInfo>((Func<RecycleBinInfo, long>) (b => b.AllocatedSize));
+        return this._bins.Values.Sum(b => b.AllocatedSize);
       }
     }
 
@@ -79,7 +79,7 @@ namespace Dorrimex.Core
         if (value == this._usedSpaceOffset)
           return;
         this._usedSpaceOffset = value;
-        this.BinsSummary.Apply<RecycleBinElement.RecycleBinSummaryElement>((Action<RecycleBinElement.RecycleBinSummaryElement>) (bs => bs.UsedSpaceOffset = this._usedSpaceOffset));
+        this.BinsSummary.Apply(bs => bs.UsedSpaceOffset = this._usedSpaceOffset);
       }
     }
 
@@ -92,20 +92,20 @@ namespace Dorrimex.Core
           recycleBinInfo
         }
       };
-      this.BinsSummary = new BindableCollection<RecycleBinElement.RecycleBinSummaryElement>(this._bins.Values.Select<RecycleBinInfo, RecycleBinElement.RecycleBinSummaryElement>((Func<RecycleBinInfo, RecycleBinElement.RecycleBinSummaryElement>) (rbi => new RecycleBinElement.RecycleBinSummaryElement(rbi))));
+      this.BinsSummary = new BindableCollection<RecycleBinElement.RecycleBinSummaryElement>(this._bins.Values.Select(rbi => new RecycleBinElement.RecycleBinSummaryElement(rbi)));
     }
 
     public RecycleBinElement(RecycleBinInfo[] recycleBinsInfo)
     {
-      this._bins = ((IEnumerable<RecycleBinInfo>) recycleBinsInfo).ToDictionary<RecycleBinInfo, string, RecycleBinInfo>((Func<RecycleBinInfo, string>) (rbi => rbi.DriveLetter), (Func<RecycleBinInfo, RecycleBinInfo>) (rbi => rbi));
-      this.BinsSummary = new BindableCollection<RecycleBinElement.RecycleBinSummaryElement>(this._bins.Values.Select<RecycleBinInfo, RecycleBinElement.RecycleBinSummaryElement>((Func<RecycleBinInfo, RecycleBinElement.RecycleBinSummaryElement>) (rbi => new RecycleBinElement.RecycleBinSummaryElement(rbi))));
+      this._bins = recycleBinsInfo.ToDictionary(rbi => rbi.DriveLetter, rbi => rbi);
+      this.BinsSummary = new BindableCollection<RecycleBinElement.RecycleBinSummaryElement>(this._bins.Values.Select(rbi => new RecycleBinElement.RecycleBinSummaryElement(rbi)));
     }
 
     public override void Refresh()
     {
       foreach (RecycleBinInfo recycleBinInfo in this._bins.Values)
         recycleBinInfo.Refresh();
-      this.BinsSummary.Apply<RecycleBinElement.RecycleBinSummaryElement>((Action<RecycleBinElement.RecycleBinSummaryElement>) (b => b.Refresh()));
+      this.BinsSummary.Apply(b => b.Refresh());
       base.Refresh();
     }
 

@@ -44,7 +44,7 @@ namespace Dorrimex.Core
         {
           string cmd = parts[0];
           string data = parts[1];
-          SearchSyntaxCommand syntaxCommand = this._supportedCommands.FirstOrDefault<SearchSyntaxCommand>((Func<SearchSyntaxCommand, bool>) (x => string.Equals(cmd, x.Name, StringComparison.OrdinalIgnoreCase)));
+          SearchSyntaxCommand syntaxCommand = this._supportedCommands.FirstOrDefault(x => string.Equals(cmd, x.Name, StringComparison.OrdinalIgnoreCase));
           if (syntaxCommand != null)
           {
             if (!this.Commands.Contains(syntaxCommand))
